@@ -1,0 +1,49 @@
+using Microsoft.AspNetCore.Razor.TagHelpers;
+using System;
+using System.ComponentModel;
+using System.Threading.Tasks;
+
+namespace HtmlTagHelper
+{
+    [HtmlTargetElement("right", TagStructure = TagStructure.NormalOrSelfClosing)]
+    [EditorBrowsable(EditorBrowsableState.Always)]
+    public class Right : TagHelper
+    {
+        [HtmlAttributeName("class")]
+        public string Class { get; set; }
+
+        [HtmlAttributeName("id")]
+        public string Id { get; set; }
+
+        [HtmlAttributeName("tagname")]
+        public string TagName { get; set; }
+
+        [HtmlAttributeName("style")]
+        public string Style { get; set; }
+
+        public override async Task ProcessAsync(TagHelperContext context, TagHelperOutput output)
+        {
+            if (string.Equals(context.TagName, "right", StringComparison.OrdinalIgnoreCase))
+            {
+                output.TagName = string.IsNullOrEmpty(TagName) ? string.Empty : TagName;
+
+                await NullAttribute("id", Id, output);
+
+                await NullAttribute("class", Class, output);
+
+                await NullAttribute("style", Style, output);
+
+                output.TagMode = TagMode.StartTagAndEndTag;
+            }
+        }
+
+        public Task NullAttribute(string name, string value, TagHelperOutput output)
+        {
+            if (!string.IsNullOrEmpty(value))
+            {
+                output.Attributes.SetAttribute(name, value);
+            }
+            return Task.CompletedTask;
+        }
+    }
+}

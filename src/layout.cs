@@ -1,0 +1,57 @@
+/*
+ * Renders a layout element as the tag named in its tagname attribute, or as bare content when no
+ * tag name is given, and copies id, class and style across. These four attributes are bound to
+ * properties, so Razor leaves them out of the output and they must be written back here.
+ */
+using Microsoft.AspNetCore.Razor.TagHelpers;
+using System;
+using System.ComponentModel;
+using System.Threading.Tasks;
+
+namespace HtmlTagHelper
+{
+    [EditorBrowsable(EditorBrowsableState.Always)]
+    [HtmlTargetElement("layout", TagStructure = TagStructure.NormalOrSelfClosing)]
+    public class Layout : TagHelper
+    {
+        [HtmlAttributeName("class")]
+        public string Class { set; get; }
+
+        [HtmlAttributeName("id")]
+        public string Id { set; get; }
+
+        [HtmlAttributeName("tagname")]
+        public string TagName { set; get; }
+
+        [HtmlAttributeName("style")]
+        public string Style { set; get; }
+
+        public override async Task ProcessAsync(TagHelperContext context, TagHelperOutput output)
+        {
+            if (string.Equals(context.TagName, "layout", StringComparison.OrdinalIgnoreCase))
+            {
+                // With an empty tag name Razor writes only the content and no start or end tag, so
+                // the copied attributes do not appear.
+                output.TagName = string.IsNullOrEmpty(TagName) ? string.Empty : TagName;
+                await NullAttribute("id", Id, output);
+                await NullAttribute("class", Class, output);
+                await NullAttribute("style", Style, output);
+                output.TagMode = TagMode.StartTagAndEndTag;
+            }
+        }
+
+        /// <summary>
+        /// Skips null or empty values so that no blank attribute is emitted; SetAttribute replaces
+        /// any attribute of the same name.
+        /// </summary>
+        public Task NullAttribute(string name, string value, TagHelperOutput output)
+        {
+            if (!string.IsNullOrEmpty(value))
+            {
+                output.Attributes.SetAttribute(name, value);
+            }
+
+            return Task.CompletedTask;
+        }
+    }
+}
