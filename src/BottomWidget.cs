@@ -35,7 +35,7 @@ namespace HtmlTagHelper
         /// Every access calls GetLayout and waits synchronously on its result. It yields null when
         /// no layout is cached, and otherwise the layout's BottomWidget sequence.
         /// </summary>
-        private IEnumerable<Widget> Bottom
+        private IEnumerable<LordetixTechnologies.BloggerDotCore.Widget> Bottom
         {
             get
             {
@@ -77,7 +77,7 @@ namespace HtmlTagHelper
                     {
                         int index = 0;
 
-                        foreach (Widget widget in Bottom)
+                        foreach (LordetixTechnologies.BloggerDotCore.Widget widget in Bottom)
                         {
                             // Untitled widgets are skipped without advancing index, so index
                             // counts only the rendered widgets. For example, widgets titled A,

@@ -1,7 +1,6 @@
-using PelvoNia.BloggerDotCore;
-using PelvoNia.BloggerDotCore.Extension;
-using PelvoNia.BloggerDotCore.Interface;
-using PelvoNia.Extension;
+using LordetixTechnologies.BloggerDotCore;
+using LordetixTechnologies.BloggerDotCore.Interface;
+using LordetixTechnologies.Extension;
 using Microsoft.AspNetCore.Html;
 using Microsoft.AspNetCore.Razor.TagHelpers;
 using System;
@@ -16,7 +15,7 @@ namespace HtmlTagHelper
     {
         private readonly IWidgetMemoryCache WidgetMemoryCache;
 
-        private readonly PelvoNia.BloggerDotCore.Interface.IAccountService AccountService;
+        private readonly LordetixTechnologies.BloggerDotCore.Interface.IAccountService AccountService;
         #region  mvc
 
         [HtmlAttributeName("ds-name")]
@@ -35,7 +34,7 @@ namespace HtmlTagHelper
         [HtmlAttributeName("ds-table-encrypt")]
         public string IsEncrypted { get; set; }
 
-        public FormTagHelper(IWidgetMemoryCache widgetMemoryCache, PelvoNia.BloggerDotCore.Interface.IAccountService accountService)
+        public FormTagHelper(IWidgetMemoryCache widgetMemoryCache, LordetixTechnologies.BloggerDotCore.Interface.IAccountService accountService)
         {
             WidgetMemoryCache = widgetMemoryCache;
             AccountService = accountService;

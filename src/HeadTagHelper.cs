@@ -1,6 +1,5 @@
-using PelvoNia.BloggerDotCore.Extension;
-using PelvoNia.BloggerDotCore.Interface;
-using PelvoNia.Extension;
+using LordetixTechnologies.BloggerDotCore.Interface;
+using LordetixTechnologies.Extension;
 using Microsoft.AspNetCore.Html;
 using Microsoft.AspNetCore.Razor.TagHelpers;
 using System;
@@ -17,9 +16,9 @@ namespace HtmlTagHelper
     public class HeadTagHelper : TagHelper
     {
         private IWidgetMemoryCache WidgetMemoryCache;
-        private PelvoNia.BloggerDotCore.IConfiguration Configuration;
+        private LordetixTechnologies.BloggerDotCore.IConfiguration Configuration;
 
-        public HeadTagHelper(IWidgetMemoryCache widgetMemoryCache, PelvoNia.BloggerDotCore.IConfiguration configuration)
+        public HeadTagHelper(IWidgetMemoryCache widgetMemoryCache, LordetixTechnologies.BloggerDotCore.IConfiguration configuration)
         {
             WidgetMemoryCache = widgetMemoryCache;
             Configuration = configuration;

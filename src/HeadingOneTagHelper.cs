@@ -1,4 +1,4 @@
-using PelvoNia.Extension;
+using LordetixTechnologies.Extension;
 using Microsoft.AspNetCore.Razor.TagHelpers;
 using System;
 using System.ComponentModel;

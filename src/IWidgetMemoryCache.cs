@@ -40,8 +40,8 @@ namespace HtmlTagHelper
         Task<Comment> GetComment();
         Task AddWidgets(IEnumerable<LordetixTechnologies.BloggerDotCore.Widget> Widgets);
         Task<IEnumerable<LordetixTechnologies.BloggerDotCore.Widget>> GetWidget();
-        Task AddLayout(Layout Layout);
-        Task<Layout> GetLayout();
+        Task AddLayout(LordetixTechnologies.BloggerDotCore.Layout Layout);
+        Task<LordetixTechnologies.BloggerDotCore.Layout> GetLayout();
     }
    
     public enum Type

@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Razor.TagHelpers;
 using System.ComponentModel;
-using LordetixTechnologies.AspNetCore.Mvc;
 using LordetixTechnologies.Extension;
 using LordetixTechnologies.BloggerDotCore;
 using Microsoft.Extensions.Caching.Memory;

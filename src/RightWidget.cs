@@ -24,7 +24,7 @@ namespace HtmlTagHelper
         [HtmlAttributeName("description")]
         public string Description { get; set; }
 
-        private IEnumerable<Widget> Right => WidgetMemoryCache.GetLayout().Result.RightWidget;
+        private IEnumerable<LordetixTechnologies.BloggerDotCore.Widget> Right => WidgetMemoryCache.GetLayout().Result.RightWidget;
 
         [HtmlAttributeName("class")]
         public string Class { get; set; }

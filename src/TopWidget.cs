@@ -26,7 +26,7 @@ namespace HtmlTagHelper
         [HtmlAttributeName("description")]
         public string Description { get; set; }
 
-        IEnumerable<Widget> Top => WidgetMemoryCache.GetLayout().Result.TopWidget;
+        IEnumerable<LordetixTechnologies.BloggerDotCore.Widget> Top => WidgetMemoryCache.GetLayout().Result.TopWidget;
         [HtmlAttributeName("class")]
         public string Class { set; get; }
         [HtmlAttributeName("id")]

@@ -54,7 +54,7 @@ namespace HtmlTagHelper
             return Task.CompletedTask;
         }
 
-        public Task AddLayout(Layout Layout)
+        public Task AddLayout(LordetixTechnologies.BloggerDotCore.Layout Layout)
         {
             MemoryCacheData.Add("_LayoutKey", Layout).Wait();
             return Task.CompletedTask;
@@ -162,9 +162,9 @@ namespace HtmlTagHelper
             return Task.FromResult(labelName.Result);
         }
 
-        public Task<Layout> GetLayout()
+        public Task<LordetixTechnologies.BloggerDotCore.Layout> GetLayout()
         {
-            var layout = MemoryCacheData.Get<Layout>("_LayoutKey");
+            var layout = MemoryCacheData.Get<LordetixTechnologies.BloggerDotCore.Layout>("_LayoutKey");
             return Task.FromResult(layout.Result);
         }
 

@@ -1,6 +1,5 @@
-using PelvoNia.BloggerDotCore;
-using PelvoNia.BloggerDotCore.Extension;
-using PelvoNia.Extension;
+using LordetixTechnologies.BloggerDotCore;
+using LordetixTechnologies.Extension;
 using Microsoft.AspNetCore.Html;
 using Microsoft.AspNetCore.Razor.TagHelpers;
 using System;

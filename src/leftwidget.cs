@@ -43,7 +43,7 @@ namespace HtmlTagHelper
         /// Calls GetLayout and blocks on its Result on every access; one render reads this three
         /// times, for the null check, for Count and for the foreach.
         /// </summary>
-        private IEnumerable<Widget> Left
+        private IEnumerable<LordetixTechnologies.BloggerDotCore.Widget> Left
         {
             get
             {
@@ -80,7 +80,7 @@ namespace HtmlTagHelper
                         // B], A gets /admin/removewidget/left/0 and B gets
                         // /admin/removewidget/left/1.
                         int index = 0;
-                        foreach (Widget widget in Left)
+                        foreach (LordetixTechnologies.BloggerDotCore.Widget widget in Left)
                         {
                             if (!string.IsNullOrEmpty(widget.Title))
                             {

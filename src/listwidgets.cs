@@ -42,11 +42,11 @@ namespace HtmlTagHelper
         /// <summary>
         /// Blocks on GetWidget().Result on every access; one render reads this up to three times.
         /// </summary>
-        private IEnumerable<Widget> Widgets
+        private IEnumerable<LordetixTechnologies.BloggerDotCore.Widget> Widgets
         {
             get
             {
-                IEnumerable<Widget> widgets = WidgetMemoryCache.GetWidget().Result;
+                IEnumerable<LordetixTechnologies.BloggerDotCore.Widget> widgets = WidgetMemoryCache.GetWidget().Result;
                 return widgets;
             }
         }
@@ -70,7 +70,7 @@ namespace HtmlTagHelper
                         // Name "x" and WidgetName "y", the add link becomes
                         // /admin/addwidget/left/x/y.
                         string Id = Document.GetAttributeValue("position", "value", null);
-                        foreach (Widget widget in Widgets)
+                        foreach (LordetixTechnologies.BloggerDotCore.Widget widget in Widgets)
                         {
                             if (!string.IsNullOrEmpty(widget.Title))
                             {

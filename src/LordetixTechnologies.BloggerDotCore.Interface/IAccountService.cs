@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace LordetixTechnologies.BloggerDotCore.Interface
+{
+    public interface IAccountService
+    {
+        Task<UserIdentity> GetUserByName(string name);
+    }
+}

@@ -1,0 +1,6 @@
+namespace LordetixTechnologies.BloggerDotCore
+{
+    public class Comment
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace LordetixTechnologies.BloggerDotCore
+{
+    public interface IConfiguration
+    {
+        string this[string key] { get; }
+    }
+}

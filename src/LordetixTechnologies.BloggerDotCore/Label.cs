@@ -1,0 +1,8 @@
+namespace LordetixTechnologies.BloggerDotCore
+{
+    public class Label
+    {
+        public string Name { get; set; }
+        public Post Post { get; set; }
+    }
+}

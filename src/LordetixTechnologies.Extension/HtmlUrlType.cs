@@ -1,0 +1,7 @@
+namespace LordetixTechnologies.Extension
+{
+    public enum HtmlUrlType
+    {
+        Image
+    }
+}
