@@ -73,6 +73,14 @@ namespace HtmlTagHelper
                 {
                     PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
                 }
+                else if (!string.IsNullOrWhiteSpace(Artist) && string.IsNullOrEmpty(Album) && !Count.HasValue)
+                {
+                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && x.Meta.Artist.Equals(Artist, StringComparison.OrdinalIgnoreCase));
+                }
+                else if (string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && !Count.HasValue)
+                {
+                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && x.Meta.Album.Equals(Album, StringComparison.OrdinalIgnoreCase));
+                }
                 else
                 {
                     PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase));

@@ -76,7 +76,7 @@ namespace HtmlTagHelper
                         {
                             foreach (ViewPost label in NewLabels)
                             {
-                                result = DocumentTag(Document, label, TitleLength, ContentLength);
+                                result = DocumentTag(LordetixTechnologies.Extension.HtmlDocument.CreateFromHtmlContent(children, true), label, TitleLength, ContentLength);
                                 htmlBuilder.AppendLine(result);
                             }
                         }

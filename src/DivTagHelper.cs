@@ -428,12 +428,12 @@ namespace HtmlTagHelper
             var documentHtml = HtmlDocument.CreateFromHtmlContent(children);
             documentHtml.ReplaceContentByAttribute("ds-username", userIdentity.UserName);
             documentHtml.ReplaceContentByAttribute("ds-email", userIdentity.Email);
-            documentHtml.ReplaceContentByAttribute("ds-firstname", userIdentity.FirstLetter);
+            documentHtml.ReplaceContentByAttribute("ds-firstname", userIdentity.FirstName);
             documentHtml.SetUnknownAttribute("ds-userimage", "src", userIdentity.UserImage.ConvertToImageBase64());
             documentHtml.ReplaceContentByAttribute("ds-lastname", userIdentity.LastName);
             documentHtml.ReplaceContentByAttribute("ds-phonenumber", userIdentity.PhoneNumber);
             documentHtml.ReplaceContentByAttribute("ds-date", userIdentity.FormatedDate);
-            documentHtml.ReplaceContentByAttribute("ds-firstletter", userIdentity.FirstName);
+            documentHtml.ReplaceContentByAttribute("ds-firstletter", userIdentity.FirstLetter);
             documentHtml.ReplaceContentByAttribute("ds-names", userIdentity.Names);
             documentHtml.ReplaceContentByAttribute("ds-role", userIdentity.Role);
             return documentHtml.HtmlString;

@@ -86,6 +86,7 @@ namespace HtmlTagHelper
                             case null:
                                 foreach (var label in NewLabels)
                                 {
+                                    Document = HtmlDocument.CreateFromHtmlContent(children);
                                     Document.ReplaceContentById("title", label.Title.StringLength(!TitleLength.HasValue ? 120 : TitleLength.Value));
                                     Document.ReplaceContentById("name", label.Name);
                                     Document.ReplaceContentById("content", label.Content.StringLength(!ContentLenght.HasValue ? 200 : ContentLenght.Value));

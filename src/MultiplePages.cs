@@ -60,7 +60,7 @@ namespace HtmlTagHelper
                             case null:
                                 foreach (ViewPage page in NewPages)
                                 {
-                                    result = DocumentTag(Document, page);
+                                    result = DocumentTag(HtmlDocument.CreateFromHtmlContent(children, true), page);
                                     htmlBuilder.AppendLine(result);
                                 }
                                 break;

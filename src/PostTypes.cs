@@ -66,7 +66,7 @@ namespace HtmlTagHelper
                             case null:
                                 foreach (ViewPost label in NewLabels)
                                 {
-                                    result = BlogBody.DocumentTag(Document, label, TitleLength, ContentLength);
+                                    result = BlogBody.DocumentTag(HtmlDocument.CreateFromHtmlContent(children, true), label, TitleLength, ContentLength);
                                     htmlBuilder.AppendLine(result);
                                 }
                                 break;

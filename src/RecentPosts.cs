@@ -73,7 +73,7 @@ namespace HtmlTagHelper
                         {
                             foreach (var label in NewLabels)
                             {
-                                result = BlogBody.DocumentTag(Document, label, TitleLength, ContentLength);
+                                result = BlogBody.DocumentTag(HtmlDocument.CreateFromHtmlContent(children, true), label, TitleLength, ContentLength);
                                 htmlBuilder.AppendLine(result);
                             }
                         }

@@ -65,6 +65,16 @@ namespace HtmlTagHelper
                 {
                     fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Video", System.StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
                 }
+                else if (!string.IsNullOrWhiteSpace(Artist) && string.IsNullOrEmpty(Album) && !Count.HasValue)
+                {
+                    fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Video", System.StringComparison.OrdinalIgnoreCase)
+                    && x.Meta.Artist.Equals(Artist, System.StringComparison.OrdinalIgnoreCase));
+                }
+                else if (string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && !Count.HasValue)
+                {
+                    fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Video", System.StringComparison.OrdinalIgnoreCase)
+                    && x.Meta.Album.Equals(Album, System.StringComparison.OrdinalIgnoreCase));
+                }
                 else
                 {
 

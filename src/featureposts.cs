@@ -70,7 +70,7 @@ namespace HtmlTagHelper
 
                                 foreach (ViewPost label in NewLabels)
                                 {
-                                    result = BlogBody.DocumentTag(Document, label, TitleLength, ContentLength);
+                                    result = BlogBody.DocumentTag(HtmlDocument.CreateFromHtmlContent(children), label, TitleLength, ContentLength);
                                     htmlBuilder.AppendLine(result);
                                 }
                                 break;

@@ -1,0 +1,69 @@
+using LordetixTechnologies.BloggerDotCore;
+using Microsoft.Extensions.Configuration;
+using Stubs;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+
+namespace HtmlTagHelper.Tests
+{
+    public class MediaTests
+    {
+        private const string Template = "<b id=\"title\"></b><span id=\"artist\"></span><video id=\"video\"><source id=\"src\"></video><a id=\"link\"></a>";
+
+        private static readonly BlogConfiguration Configuration = new BlogConfiguration(new ConfigurationBuilder()
+            .AddInMemoryCollection(new Dictionary<string, string> { ["BlogAddress"] = "http://blog.test/" }).Build());
+
+        private static FileModel File(string type, string name, string artist, string album) => new FileModel
+        {
+            Type = type, Name = name, FileName = "media/" + name + (type == "Audio" ? ".mp3" : ".mp4"), Extension = type == "Audio" ? ".mp3" : ".mp4",
+            FormattedDate = "Dec 1", Size = "3 MB", FileFirstLetterName = name.Substring(0, 1), DateTime = DateTime.Now,
+            Meta = new Meta { Artist = artist, Album = album, ReleaseDate = new DateTime(2026, 12, 1), Poster = "/" + name + ".jpg" }
+        };
+
+        private static readonly AdminFiles Files = new AdminFiles(new[]
+        {
+            File("Audio", "loons", "Ann", "Lake"),
+            File("Audio", "wind", "Bob", "Lake"),
+            File("Audio", "rain", "Ann", "Storm"),
+            File("Video", "ice", "Ann", "Lake")
+        });
+
+        private static string Titles(string html) =>
+            string.Join("|", Regex.Matches(html, "<b id=\"title\">(.*?)</b>").Select(match => match.Groups[1].Value));
+
+        [Fact]
+        public async Task AudioAndVideoListsShowTheSiteFiles()
+        {
+            var html = await Razor.Render(new AudioList(Files, Configuration), "audiolist", Template);
+
+            Assert.Equal("loons|wind|rain", Titles(html));
+            Assert.Contains("<b id=\"title\">loons</b><span id=\"artist\">Ann</span><video id=\"video\"><source id=\"src\" src=\"http://blog.test/media/loons.mp3\" type=\"audio/mp3\"></video>" +
+                "<a id=\"link\" href=\"http://blog.test/media/loons.mp3\"></a>", html);
+
+            html = await Razor.Render(new VideoList(Files, Configuration), "videolist", Template);
+
+            Assert.Equal("<b id=\"title\">ice</b><span id=\"artist\">Ann</span><video id=\"video\" poster=\"/ice.jpg\"><source id=\"src\" src=\"http://blog.test/media/ice.mp4\" type=\"video/mp4\"></video>" +
+                "<a id=\"link\" href=\"http://blog.test/media/ice.mp4\"></a>" + Environment.NewLine, html);
+            Assert.Equal(string.Empty, await Razor.Render(new VideoList(Files, Configuration) { Artist = "bob" }, "videolist", Template));
+        }
+
+        [Theory]
+        [InlineData("ann", null, null, null, "loons|rain")]
+        [InlineData(null, "lake", null, null, "loons|wind")]
+        [InlineData("ann", "storm", null, null, "rain")]
+        [InlineData(null, null, 2, null, "loons|wind")]
+        [InlineData("ann", null, 1, null, "loons")]
+        [InlineData(null, "lake", 1, null, "loons")]
+        [InlineData("ann", "lake", 1, null, "loons")]
+        [InlineData(null, null, null, 1, "wind")]
+        public async Task ArtistAlbumCountAndIndexPickTheFiles(string artist, string album, int? count, int? index, string titles)
+        {
+            var audio = new AudioList(Files, Configuration) { Artist = artist, Album = album, Count = count, Index = index };
+
+            Assert.Equal(titles, Titles(await Razor.Render(audio, "audiolist", Template)));
+        }
+    }
+}
