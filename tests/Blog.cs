@@ -1,14 +1,19 @@
 using LordetixTechnologies.BloggerDotCore;
+using Microsoft.Extensions.Configuration;
 using Stubs;
 using System;
+using System.Collections.Generic;
 
 namespace HtmlTagHelper.Tests
 {
     /// <summary>
-    /// A small blog: four posts under two labels, one without an image, and two users.
+    /// A small blog: four posts under two labels, one without an image, two users and its address.
     /// </summary>
     public static class Blog
     {
+        public static readonly BlogConfiguration Configuration = new BlogConfiguration(new ConfigurationBuilder()
+            .AddInMemoryCollection(new Dictionary<string, string> { ["BlogAddress"] = "http://blog.test/" }).Build());
+
         public static ViewPost Post(string label, string title, string id, string image) => new ViewPost
         {
             Name = label,

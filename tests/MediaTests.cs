@@ -1,8 +1,6 @@
 using LordetixTechnologies.BloggerDotCore;
-using Microsoft.Extensions.Configuration;
 using Stubs;
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -12,9 +10,6 @@ namespace HtmlTagHelper.Tests
     public class MediaTests
     {
         private const string Template = "<b id=\"title\"></b><span id=\"artist\"></span><video id=\"video\"><source id=\"src\"></video><a id=\"link\"></a>";
-
-        private static readonly BlogConfiguration Configuration = new BlogConfiguration(new ConfigurationBuilder()
-            .AddInMemoryCollection(new Dictionary<string, string> { ["BlogAddress"] = "http://blog.test/" }).Build());
 
         private static FileModel File(string type, string name, string artist, string album) => new FileModel
         {
@@ -37,17 +32,17 @@ namespace HtmlTagHelper.Tests
         [Fact]
         public async Task AudioAndVideoListsShowTheSiteFiles()
         {
-            var html = await Razor.Render(new AudioList(Files, Configuration), "audiolist", Template);
+            var html = await Razor.Render(new AudioList(Files, Blog.Configuration), "audiolist", Template);
 
             Assert.Equal("loons|wind|rain", Titles(html));
             Assert.Contains("<b id=\"title\">loons</b><span id=\"artist\">Ann</span><video id=\"video\"><source id=\"src\" src=\"http://blog.test/media/loons.mp3\" type=\"audio/mp3\"></video>" +
                 "<a id=\"link\" href=\"http://blog.test/media/loons.mp3\"></a>", html);
 
-            html = await Razor.Render(new VideoList(Files, Configuration), "videolist", Template);
+            html = await Razor.Render(new VideoList(Files, Blog.Configuration), "videolist", Template);
 
             Assert.Equal("<b id=\"title\">ice</b><span id=\"artist\">Ann</span><video id=\"video\" poster=\"/ice.jpg\"><source id=\"src\" src=\"http://blog.test/media/ice.mp4\" type=\"video/mp4\"></video>" +
                 "<a id=\"link\" href=\"http://blog.test/media/ice.mp4\"></a>" + Environment.NewLine, html);
-            Assert.Equal(string.Empty, await Razor.Render(new VideoList(Files, Configuration) { Artist = "bob" }, "videolist", Template));
+            Assert.Equal(string.Empty, await Razor.Render(new VideoList(Files, Blog.Configuration) { Artist = "bob" }, "videolist", Template));
         }
 
         [Theory]
@@ -61,7 +56,7 @@ namespace HtmlTagHelper.Tests
         [InlineData(null, null, null, 1, "wind")]
         public async Task ArtistAlbumCountAndIndexPickTheFiles(string artist, string album, int? count, int? index, string titles)
         {
-            var audio = new AudioList(Files, Configuration) { Artist = artist, Album = album, Count = count, Index = index };
+            var audio = new AudioList(Files, Blog.Configuration) { Artist = artist, Album = album, Count = count, Index = index };
 
             Assert.Equal(titles, Titles(await Razor.Render(audio, "audiolist", Template)));
         }

@@ -1,8 +1,5 @@
 using LordetixTechnologies.BloggerDotCore;
-using Microsoft.Extensions.Configuration;
-using Stubs;
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -16,9 +13,7 @@ namespace HtmlTagHelper.Tests
             "<title>x</title><meta name=\"keywords\" content=\"\"><meta name=\"description\" content=\"\">" +
             "<meta property=\"og:image\" content=\"\"><meta property=\"og:title\" content=\"\"><meta property=\"og:description\" content=\"\">";
 
-        private static HeadTagHelper Head(WidgetMemoryCache cache) =>
-            new HeadTagHelper(cache, new BlogConfiguration(new ConfigurationBuilder()
-                .AddInMemoryCollection(new Dictionary<string, string> { ["BlogAddress"] = "http://blog.test/" }).Build()));
+        private static HeadTagHelper Head(WidgetMemoryCache cache) => new HeadTagHelper(cache, Blog.Configuration);
 
         private static string Meta(string html, string property) =>
             Regex.Match(html, $"<meta property=\"{property}\" content=\"([^\"]*)\"").Groups[1].Value;
