@@ -36,7 +36,7 @@ namespace HtmlTagHelper
                             break;
                         default:
                             if (VerifyUrl(Href))
-                                output.Attributes.SetAttribute("href", Href.Replace("~", "").Replace("..", ""));
+                                output.Attributes.SetAttribute("href", Href.TrimStart('~').Replace("..", ""));
                             else
                                 output.Attributes.SetAttribute("href", "/" + Href);
                             break;
@@ -52,7 +52,9 @@ namespace HtmlTagHelper
                 || url.Contains("https", StringComparison.OrdinalIgnoreCase)
                 || url.Contains("http", StringComparison.OrdinalIgnoreCase)
                 || url.Contains("data:image/png;base64,", StringComparison.OrdinalIgnoreCase)
-                || url.Equals("#")
+                || url.StartsWith("#")
+                || url.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase)
+                || url.StartsWith("tel:", StringComparison.OrdinalIgnoreCase)
                 || url.Contains("www", StringComparison.OrdinalIgnoreCase))
             {
                 isValid = true;

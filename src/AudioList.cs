@@ -55,19 +55,19 @@ namespace HtmlTagHelper
                 IEnumerable<FileModel> PostLabels = new List<FileModel>();
                 if (!string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && x.Meta.Artist.Equals(Artist, StringComparison.OrdinalIgnoreCase) && x.Meta.Album.Equals(Album, StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
+                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Artist, Artist, StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Album, Album, StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
                 }
                 else if (!string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && !Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && x.Meta.Artist.Equals(Artist, StringComparison.OrdinalIgnoreCase) && x.Meta.Album.Equals(Album, StringComparison.OrdinalIgnoreCase));
+                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Artist, Artist, StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Album, Album, StringComparison.OrdinalIgnoreCase));
                 }
                 else if (string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && x.Meta.Album.Equals(Album, StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
+                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Album, Album, StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
                 }
                 else if (!string.IsNullOrWhiteSpace(Artist) && string.IsNullOrEmpty(Album) && Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && x.Meta.Artist.Equals(Artist, StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
+                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Artist, Artist, StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
                 }
                 else if (string.IsNullOrWhiteSpace(Artist) && string.IsNullOrEmpty(Album) && Count.HasValue)
                 {
@@ -75,11 +75,11 @@ namespace HtmlTagHelper
                 }
                 else if (!string.IsNullOrWhiteSpace(Artist) && string.IsNullOrEmpty(Album) && !Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && x.Meta.Artist.Equals(Artist, StringComparison.OrdinalIgnoreCase));
+                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Artist, Artist, StringComparison.OrdinalIgnoreCase));
                 }
                 else if (string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && !Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && x.Meta.Album.Equals(Album, StringComparison.OrdinalIgnoreCase));
+                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Album, Album, StringComparison.OrdinalIgnoreCase));
                 }
                 else
                 {
@@ -107,7 +107,7 @@ namespace HtmlTagHelper
                         {
                             foreach (FileModel fileModel in AudioFiles)
                             {
-                                result = DocumentTag(Document, fileModel);
+                                result = DocumentTag(LordetixTechnologies.Extension.HtmlDocument.CreateFromHtmlContent(children, true), fileModel);
                                 htmlBuilder.AppendLine(result);
                             }
                         }

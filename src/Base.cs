@@ -19,9 +19,9 @@ namespace HtmlTagHelper
                 if (!string.IsNullOrEmpty(Href))
                 {
                     if (VerifyUrl(Href))
-                        output.Attributes.SetAttribute("href", Href.Replace("~", "").Replace("..","") + "?v=" + Guid.NewGuid().ToString());
+                        output.Attributes.SetAttribute("href", Href.TrimStart('~').Replace("..","") + (Href.Contains('?') ? "&v=" : "?v=") + Guid.NewGuid().ToString());
                     else
-                        output.Attributes.SetAttribute("href", "/" + Href + "?v=" + Guid.NewGuid().ToString());
+                        output.Attributes.SetAttribute("href", "/" + Href + (Href.Contains('?') ? "&v=" : "?v=") + Guid.NewGuid().ToString());
                 }
             }
             return Task.CompletedTask;

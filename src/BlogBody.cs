@@ -88,7 +88,7 @@ namespace HtmlTagHelper
                         }
                     }
                     else {
-                        if (NewLabels.Count() == 0)
+                        if (NewLabels == null || NewLabels.Count() == 0)
                         {
                             htmlBuilder.AppendLine("<p style=\"text-align: center; color: black;\">no keywords found </p>");
                         }
@@ -142,7 +142,7 @@ namespace HtmlTagHelper
 
         private IEnumerable<ViewPost> ExcludeLabelName(string LabelName)
         {
-            string[] LabelNames = LabelName.Split(",", StringSplitOptions.RemoveEmptyEntries);
+            string[] LabelNames = LabelName.ToLower().Split(",", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             IEnumerable<ViewPost> Results = Labels?.Where(x => !LabelNames.Contains(x.Name.ToLower()));
             return Results;
         }

@@ -2,8 +2,8 @@
  * Renders the cached layout's bottom widgets by using the element's child markup as a template for
  * each widget. The template is parsed once into an HtmlDocument. For each widget with a title, the
  * name and description targets are filled, the add and remove links are pointed at the admin
- * widget routes, and the resulting markup is appended. The bottomwidget wrapper itself is dropped,
- * so only the repeated template copies reach the page.
+ * widget routes, and the resulting markup is appended. Without a tagname the bottomwidget wrapper
+ * itself is dropped, so only the repeated template copies reach the page.
  */
 using LordetixTechnologies.Extension;
 using Microsoft.AspNetCore.Html;
@@ -103,9 +103,9 @@ namespace HtmlTagHelper
                     htmlBuilder.AppendLine(string.Empty);
                 }
 
-                // Emptying TagName drops the bottomwidget wrapper, so only the widget copies are
-                // written.
-                output.TagName = string.Empty;
+                // Without a tagname the bottomwidget wrapper is dropped, so only the widget copies
+                // are written.
+                output.TagName = string.IsNullOrEmpty(TagName) ? string.Empty : TagName;
                 await NullAttribute("id", Id, output);
                 await NullAttribute("class", Class, output);
                 await NullAttribute("style", Style, output);

@@ -101,7 +101,7 @@ namespace HtmlTagHelper
             var splitHtml = string.Empty;
             var tagbuilder = new StringBuilder();
             var labels = !string.IsNullOrEmpty(Exclude) ? ExcludeLabelName(viewPosts, Exclude) ?? viewPosts : viewPosts;
-            if (labels.Any())
+            if (labels is not null && labels.Any())
             {
                 if (Index is null)
                 {
@@ -168,7 +168,7 @@ namespace HtmlTagHelper
                 case "page":
                     {
                         var viewPages = WidgetMemoryCache.GetPageData().Result is not null ? Count is null ? WidgetMemoryCache.GetPageData().Result : WidgetMemoryCache.GetPageData().Result!.Take(Count.Value) : null;
-                        if (viewPages.Any())
+                        if (viewPages is not null && viewPages.Any())
                         {
                             if (Index is null)
                             {
@@ -190,7 +190,7 @@ namespace HtmlTagHelper
                 case "comment":
                     {
                         var viewComments = WidgetMemoryCache.GetCommentData().Result is not null ? Count is null ? WidgetMemoryCache.GetCommentData().Result : WidgetMemoryCache.GetCommentData().Result!.TakeLast(Count.Value) : null;
-                        if (viewComments.Any())
+                        if (viewComments is not null && viewComments.Any())
                         {
                             if (Index is null)
                             {
@@ -214,7 +214,7 @@ namespace HtmlTagHelper
                         var ViewPages = WidgetMemoryCache.GetPagination().Result;
                         var LabelName = WidgetMemoryCache.GetLabelName().Result;
 
-                        if (ViewPages.Any())
+                        if (ViewPages is not null && ViewPages.Any())
                         {
                             if (ViewPages.Count() > 1)
                             {
@@ -398,8 +398,8 @@ namespace HtmlTagHelper
             var documentHtml = HtmlDocument.CreateFromHtmlContent(children);
             var rse = HtmlDocument.CreateFromHtmlContent(page.Content, false).GetAllUrls()?.FirstOrDefault();
             documentHtml.ReplaceContentByAttribute("ds-name", page.Title);
-            documentHtml.SetUnknownAttribute("ds-image", "src", rse ?? ImageExtension.CreateImageText(page.Title.FirstOrDefault().ToString(), 1200, 1200, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1200).ToArray().ConvertToImageBase64());
-            documentHtml.SetUnknownAttribute("ds-imagelink", "href", rse ?? ImageExtension.CreateImageText(page.Title.FirstOrDefault().ToString(), 1200, 1200, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1200).ToArray().ConvertToImageBase64());
+            documentHtml.SetUnknownAttribute("ds-image", "src", rse ?? ImageExtension.CreateImageText(page.Title?.FirstOrDefault().ToString(), 1200, 1200, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1200).ToArray().ConvertToImageBase64());
+            documentHtml.SetUnknownAttribute("ds-imagelink", "href", rse ?? ImageExtension.CreateImageText(page.Title?.FirstOrDefault().ToString(), 1200, 1200, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1200).ToArray().ConvertToImageBase64());
             documentHtml.SetUnknownAttribute("ds-link", "href", HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
             documentHtml.SetUnknownAttribute("ds-link1", "href", HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
             documentHtml.SetUnknownAttribute("ds-link2", "href", HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
@@ -482,7 +482,7 @@ namespace HtmlTagHelper
         }
         private IEnumerable<ViewPost>? ExcludeLabelName(IEnumerable<ViewPost>? Labels, string LabelName)
         {
-            string[] LabelNames = LabelName.Split(",", StringSplitOptions.RemoveEmptyEntries);
+            string[] LabelNames = LabelName.ToLower().Split(",", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             var viewPosts = Labels?.Where(x => !LabelNames.Contains(x.Name.ToLower()));
             return viewPosts;
         }

@@ -48,14 +48,14 @@ namespace HtmlTagHelper
 
                 HtmlDocument htmlDocument = HtmlDocument.CreateFromHtmlContent(childContent);
                 htmlDocument.SetAttribute("meta", "name", "keywords", "content", Keywords);
-                htmlDocument.SetAttribute("meta", "name", "description", "content", Description);
+                htmlDocument.SetAttribute("meta", "name", "description", "content", _description);
                 htmlDocument.SetAttribute("meta", "property", "og:image", "content", imageUrl.StartsWith("/") ? Configuration["BlogAddress"].ToString().TrimEnd('/') + imageUrl : imageUrl);
                 htmlDocument.SetAttribute("meta", "property", "og:title", "content", title);
                 htmlDocument.SetAttribute("meta", "property", "og:description", "content", _description);
                 HtmlString htmlContent = new HtmlString(htmlDocument.HtmlString);
                 output.Content.SetHtmlContent(htmlContent);
 
-                if (!childContent.Contains("<meta property=\"og:image\"  content=\" \""))
+                if (!childContent.Contains("property=\"og:image\""))
                 {
                     var stringBuilder = new StringBuilder();
                     stringBuilder.AppendLine("<meta property=\"og:type\"content=\"website\" />");
@@ -64,7 +64,7 @@ namespace HtmlTagHelper
                     stringBuilder.AppendLine("<meta property=\"og:description\"content=\"" + System.Net.WebUtility.HtmlEncode(_description) + "\" />");
                     output.Content.AppendHtmlLine(stringBuilder.ToString());
                 }
-                if (!childContent.Contains("<link rel=\"shortcut icon  "))
+                if (!childContent.Contains("rel=\"shortcut icon\""))
                 {
                     string faviconTag = "<link rel=\"shortcut icon\" href=\"/favicon.png\"  type=\"image/x-icon\"  />";
                     output.Content.AppendHtmlLine(faviconTag);

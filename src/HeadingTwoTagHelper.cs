@@ -36,7 +36,7 @@ namespace HtmlTagHelper
                 if (SiteName is not null && UserName is null)
                 {
                     var Title = await WidgetMemoryCache.GetTitle();
-                    output.Content.SetHtmlContent(Title);
+                    output.Content.SetContent(Title);
                 }
                 else if (SiteName is null && UserName is not null)
                 {

@@ -1,7 +1,7 @@
 /*
  * Turns the src of img elements into a root-relative path. Sources that already look rooted,
- * parent-relative, absolute, a data URI or "#" are kept, but every "~" and ".." anywhere in them
- * is removed; any other value is treated as a bare path under the site root.
+ * parent-relative, absolute, an image data URI or "#" are kept, but a leading "~" and every ".."
+ * in them is removed; any other value is treated as a bare path under the site root.
  */
 using Microsoft.AspNetCore.Razor.TagHelpers;
 using System;
@@ -25,7 +25,7 @@ namespace HtmlTagHelper
                 {
                     if (VerifyUrl(Src))
                     {
-                        output.Attributes.SetAttribute("src", Src.Replace("~", "").Replace("..", ""));
+                        output.Attributes.SetAttribute("src", Src.TrimStart('~').Replace("..", ""));
                     }
                     else
                     {
@@ -42,12 +42,12 @@ namespace HtmlTagHelper
 
         /// <summary>
         /// Returns true when the value starts with "/", "~" or ".", contains http or www in any
-        /// letter case, contains a base64 PNG data prefix, or is exactly "#".
+        /// letter case, contains an image data prefix, or is exactly "#".
         /// </summary>
         private bool VerifyUrl(string url)
         {
             bool s = false;
-            if (url.StartsWith("/") || url.StartsWith("~") || url.StartsWith(".") || url.Contains("https", StringComparison.OrdinalIgnoreCase) || url.Contains("http", StringComparison.OrdinalIgnoreCase) || url.Contains("data:image/png;base64,", StringComparison.OrdinalIgnoreCase) || url.Equals("#") || url.Contains("www", StringComparison.OrdinalIgnoreCase))
+            if (url.StartsWith("/") || url.StartsWith("~") || url.StartsWith(".") || url.Contains("https", StringComparison.OrdinalIgnoreCase) || url.Contains("http", StringComparison.OrdinalIgnoreCase) || url.Contains("data:image/", StringComparison.OrdinalIgnoreCase) || url.Equals("#") || url.Contains("www", StringComparison.OrdinalIgnoreCase))
             {
                 s = true;
             }

@@ -165,7 +165,7 @@ namespace HtmlTagHelper
 
         private IEnumerable<LordetixTechnologies.BloggerDotCore.ViewPost> ExcludeLabelName(string LabelName)
         {
-            string[] LabelNames = LabelName.ToLower().Split(",", System.StringSplitOptions.RemoveEmptyEntries);
+            string[] LabelNames = LabelName.ToLower().Split(",", System.StringSplitOptions.RemoveEmptyEntries | System.StringSplitOptions.TrimEntries);
             var FinalLabel = Labels?.Where(x=>!LabelNames.Contains(x.Name.ToLower()));
             return FinalLabel;
 

@@ -85,8 +85,8 @@ namespace HtmlTagHelper
 
         private IEnumerable<ViewPage> ExcludePageName(string PageName)
         {
-            var PageNames = PageName.Split(",", StringSplitOptions.RemoveEmptyEntries);
-            return Pages.Where(x => !PageNames.Contains(x.PageName.ToLower()));
+            var PageNames = PageName.ToLower().Split(",", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            return Pages?.Where(x => !PageNames.Contains(x.PageName.ToLower()));
         }
 
         private string DocumentTag(HtmlDocument Document, ViewPage page)

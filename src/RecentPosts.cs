@@ -32,7 +32,7 @@ namespace HtmlTagHelper
         [HtmlAttributeName("ds-content-length")]
         public int? ContentLength { get; set; }
 
-        public override int Order => new Random().Next(5000);
+        public override int Order { get; } = new Random().Next(5000);
 
         [HtmlAttributeName("ds-name")]
         public string Name { get; set; }
@@ -98,7 +98,7 @@ namespace HtmlTagHelper
 
         private IEnumerable<ViewPost> ExcludeLabelName(string LabelName)
         {
-            var LabelNames = LabelName.Split(",", StringSplitOptions.RemoveEmptyEntries);
+            var LabelNames = LabelName.ToLower().Split(",", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             return Labels?.Where(x => !LabelNames.Contains(x.Name.ToLower()));
         }
     }

@@ -78,7 +78,7 @@ namespace HtmlTagHelper
                 {
                     htmlBuilder.AppendLine(string.Empty);
                 }
-                output.TagName = string.Empty;
+                output.TagName = string.IsNullOrEmpty(TagName) ? string.Empty : TagName;
 
                 await NullAttribute("id", Id, output);
 

@@ -22,12 +22,12 @@ namespace HtmlTagHelper
 
                     if (urlcontains is true)
                     {
-                        string tempfile = Src.Replace("~", "").Replace("..", "") + "?v=" + Guid.NewGuid().ToString();
+                        string tempfile = Src.TrimStart('~').Replace("..", "") + (Src.Contains('?') ? "&v=" : "?v=") + Guid.NewGuid().ToString();
                         output.Attributes.SetAttribute("src", tempfile);
                     }
                     else
                     {
-                        string tempfile = "/" + Src + "?v=" + Guid.NewGuid().ToString();
+                        string tempfile = "/" + Src + (Src.Contains('?') ? "&v=" : "?v=") + Guid.NewGuid().ToString();
                         output.Attributes.SetAttribute("src", tempfile);
                     }
 

@@ -60,7 +60,7 @@ namespace HtmlTagHelper
                     if (page is not null)
                     {
                         Document.ReplaceContentById("name", page.Title);
-                        Document.SetAttribute("image", "src", ImageUrl ?? ImageExtension.ConvertToImageBase64(ImageExtension.CreateImageText(page.Title.FirstOrDefault().ToString(), 1200, 1200, FontFamily.GenericMonospace, Color.Black, FontStyle.Regular, new PointF(0, 0), 1200).ToArray()));
+                        Document.SetAttribute("image", "src", ImageUrl ?? ImageExtension.ConvertToImageBase64(ImageExtension.CreateImageText(page.Title?.FirstOrDefault().ToString(), 1200, 1200, FontFamily.GenericMonospace, Color.Black, FontStyle.Regular, new PointF(0, 0), 1200).ToArray()));
                         Document.SetAttribute("link", "href", HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
                         Document.SetAttribute("link1", "href", HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
                         Document.SetAttribute("link2", "href", HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));

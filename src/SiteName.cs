@@ -19,7 +19,7 @@ namespace HtmlTagHelper
             if (context.TagName.Equals("sitename", StringComparison.OrdinalIgnoreCase))
             {
                 output.TagName = string.Empty;
-                output.Content.SetHtmlContent(Title);
+                output.Content.SetContent(Title);
             }
         }
     }

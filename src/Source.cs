@@ -25,7 +25,7 @@ namespace HtmlTagHelper
             {
                 if (VerifyUrl(Src))
                 {
-                    output.Attributes.SetAttribute("src", Src.Replace("~", "").Replace("..", ""));
+                    output.Attributes.SetAttribute("src", Src.TrimStart('~').Replace("..", ""));
                 }
                 else
                 {

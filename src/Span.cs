@@ -29,12 +29,12 @@ namespace HtmlTagHelper
                     if (SiteName != null && UserName == null)
                     {
                         string Title = await WidgetMemoryCache.GetTitle();
-                        output.Content.SetHtmlContent(Title);
+                        output.Content.SetContent(Title);
                     }
                     else if (SiteName == null && UserName != null)
                     {
                         string UserName = await WidgetMemoryCache.GetUserName();
-                        output.Content.SetHtmlContent(UserName);
+                        output.Content.SetContent(UserName);
                     }
                     output.TagMode = TagMode.StartTagAndEndTag;
                 }

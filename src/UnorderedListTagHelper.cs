@@ -97,7 +97,7 @@ namespace HtmlTagHelper
             String htmlResult = String.Empty;
             StringBuilder stringBuilder = new StringBuilder();
             var labels = !String.IsNullOrEmpty(Exclude) ? ExcludeLabelName(viewPosts, Exclude) ?? viewPosts : viewPosts;
-            if (labels.Any())
+            if (labels != null && labels.Any())
             {
                 if (Index == null)
                 {
@@ -169,7 +169,7 @@ namespace HtmlTagHelper
                                : !Count.HasValue
                                    ? this.WidgetMemoryCache.GetPageData().Result
                                    : this.WidgetMemoryCache.GetPageData().Result.Take(Count.Value);
-                    if (pages.Any())
+                    if (pages != null && pages.Any())
                     {
                         if (Index == null)
                         {
@@ -193,7 +193,7 @@ namespace HtmlTagHelper
                                : !Count.HasValue
                                    ? this.WidgetMemoryCache.GetCommentData().Result
                                    : this.WidgetMemoryCache.GetCommentData().Result.TakeLast(Count.Value);
-                    if (comments.Any())
+                    if (comments != null && comments.Any())
                     {
                         if (Index == null)
                         {
@@ -215,7 +215,7 @@ namespace HtmlTagHelper
                 case "pagination":
                     var numbers = this.WidgetMemoryCache.GetPagination().Result;
                     var labelName = this.WidgetMemoryCache.GetLabelName().Result;
-                    if (numbers.Any())
+                    if (numbers != null && numbers.Any())
                     {
                         if (numbers.Count() > 1)
                         {
@@ -389,8 +389,8 @@ namespace HtmlTagHelper
             HtmlDocument htmlDocument = HtmlDocument.CreateFromHtmlContent(children, true);
             String? image = HtmlDocument.CreateFromHtmlContent(page.Content, false).GetAllUrls(urlType: HtmlUrlType.Image)?.FirstOrDefault();
             htmlDocument.ReplaceContentByAttribute("ds-name", page.Title);
-            htmlDocument.SetUnknownAttribute("ds-image", "src", image ?? page.Title.FirstOrDefault().ToString().CreateImageText(1200, 1200, FontFamily.GenericMonospace, Color.Black, FontStyle.Regular, new PointF(0, 0), 1200)?.ToArray().ConvertToImageBase64());
-            htmlDocument.SetUnknownAttribute("ds-imagelink", "href", image ?? page.Title.FirstOrDefault().ToString().CreateImageText(1200, 1200, FontFamily.GenericMonospace, Color.Black, FontStyle.Regular, new PointF(0, 0), 1200)?.ToArray().ConvertToImageBase64());
+            htmlDocument.SetUnknownAttribute("ds-image", "src", image ?? page.Title?.FirstOrDefault().ToString().CreateImageText(1200, 1200, FontFamily.GenericMonospace, Color.Black, FontStyle.Regular, new PointF(0, 0), 1200)?.ToArray().ConvertToImageBase64());
+            htmlDocument.SetUnknownAttribute("ds-imagelink", "href", image ?? page.Title?.FirstOrDefault().ToString().CreateImageText(1200, 1200, FontFamily.GenericMonospace, Color.Black, FontStyle.Regular, new PointF(0, 0), 1200)?.ToArray().ConvertToImageBase64());
             htmlDocument.SetUnknownAttribute("ds-link", "href", HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
             htmlDocument.SetUnknownAttribute("ds-link1", "href", HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
             htmlDocument.SetUnknownAttribute("ds-link2", "href", HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
@@ -469,7 +469,7 @@ namespace HtmlTagHelper
 
         private IEnumerable<ViewPost>? ExcludeLabelName(IEnumerable<ViewPost>? Labels, String LabelName)
         {
-            string[] LabelNames = LabelName.Split(",", StringSplitOptions.RemoveEmptyEntries);
+            string[] LabelNames = LabelName.ToLower().Split(",", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             var result = Labels != null ? Labels.Where(x => !LabelNames.Contains(x.Name.ToLower())) : null;
             return result;
         }

@@ -41,25 +41,25 @@ namespace HtmlTagHelper
                 if (!string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && Count.HasValue)
                 {
                     fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Video", System.StringComparison.OrdinalIgnoreCase)
-                    && x.Meta.Artist.Equals(Artist, System.StringComparison.OrdinalIgnoreCase)
-                    && x.Meta.Album.Equals(Album, System.StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
+                    && string.Equals(x.Meta?.Artist, Artist, System.StringComparison.OrdinalIgnoreCase)
+                    && string.Equals(x.Meta?.Album, Album, System.StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
                 }
                 else if (!string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && !Count.HasValue)
                 {
                     fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Video", System.StringComparison.OrdinalIgnoreCase)
-                    && x.Meta.Artist.Equals(Artist, System.StringComparison.OrdinalIgnoreCase)
-                    && x.Meta.Album.Equals(Album, System.StringComparison.OrdinalIgnoreCase));
+                    && string.Equals(x.Meta?.Artist, Artist, System.StringComparison.OrdinalIgnoreCase)
+                    && string.Equals(x.Meta?.Album, Album, System.StringComparison.OrdinalIgnoreCase));
                 }
                 else if (string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && Count.HasValue)
                 {
                     fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Video", System.StringComparison.OrdinalIgnoreCase)
-                    && x.Meta.Album.Equals(Album, System.StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
+                    && string.Equals(x.Meta?.Album, Album, System.StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
                 }
 
                 else if (!string.IsNullOrWhiteSpace(Artist) && string.IsNullOrEmpty(Album) && Count.HasValue)
                 {
                     fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Video", System.StringComparison.OrdinalIgnoreCase)
-                    && x.Meta.Artist.Equals(Artist, System.StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
+                    && string.Equals(x.Meta?.Artist, Artist, System.StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
                 }
                 else if (string.IsNullOrWhiteSpace(Artist) && string.IsNullOrEmpty(Album) && Count.HasValue)
                 {
@@ -68,12 +68,12 @@ namespace HtmlTagHelper
                 else if (!string.IsNullOrWhiteSpace(Artist) && string.IsNullOrEmpty(Album) && !Count.HasValue)
                 {
                     fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Video", System.StringComparison.OrdinalIgnoreCase)
-                    && x.Meta.Artist.Equals(Artist, System.StringComparison.OrdinalIgnoreCase));
+                    && string.Equals(x.Meta?.Artist, Artist, System.StringComparison.OrdinalIgnoreCase));
                 }
                 else if (string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && !Count.HasValue)
                 {
                     fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Video", System.StringComparison.OrdinalIgnoreCase)
-                    && x.Meta.Album.Equals(Album, System.StringComparison.OrdinalIgnoreCase));
+                    && string.Equals(x.Meta?.Album, Album, System.StringComparison.OrdinalIgnoreCase));
                 }
                 else
                 {
@@ -102,7 +102,7 @@ namespace HtmlTagHelper
                         {
                             foreach (LordetixTechnologies.BloggerDotCore.FileModel fileModel in VideoFiles)
                             {
-                                result = DocumentTag(Document, fileModel);
+                                result = DocumentTag(LordetixTechnologies.Extension.HtmlDocument.CreateFromHtmlContent(childContent.GetContent(), true), fileModel);
                                 htmlBuilder.AppendLine(result);
                             }
                         }

@@ -99,8 +99,8 @@ namespace HtmlTagHelper
 
         private IEnumerable<ViewPost> ExcludeLabelName(string LabelName)
         {
-            var LabelNames = LabelName.Split(",",StringSplitOptions.RemoveEmptyEntries);
-            return Labels.Where(x => !LabelNames.Contains(x.Name.ToLower()));
+            var LabelNames = LabelName.ToLower().Split(",", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            return Labels?.Where(x => !LabelNames.Contains(x.Name.ToLower()));
         }
     }
 }

@@ -1,9 +1,9 @@
 /*
  * Expands the element's child markup once for each left-column widget in the cached layout. Each
  * copy gets the widget's title and description, an add link and a numbered remove link, and all
- * copies are written without a wrapper element. The child markup is parsed once, and the same
- * document is edited and serialized for every widget, so each appended string is a snapshot of
- * that widget's edits.
+ * copies are written in the element named by tagname, or with no wrapper without one. The child
+ * markup is parsed once, and the same document is edited and serialized for every widget, so each
+ * appended string is a snapshot of that widget's edits.
  */
 using LordetixTechnologies;
 using LordetixTechnologies.BloggerDotCore;
@@ -103,9 +103,9 @@ namespace HtmlTagHelper
                     htmlBuilder.AppendLine(string.Empty);
                 }
 
-                // An empty tag name means only the built copies are written, with no wrapper, so
-                // the id, class and style set below are not rendered.
-                output.TagName = string.Empty;
+                // Without a tagname only the built copies are written, with no wrapper, so the id,
+                // class and style set below are not rendered.
+                output.TagName = string.IsNullOrEmpty(TagName) ? string.Empty : TagName;
                 await NullAttribute("id", Id, output);
                 await NullAttribute("class", Class, output);
                 await NullAttribute("style", Style, output);

@@ -1,7 +1,8 @@
 /*
  * Rewrites the href of link elements in the same way the img helper rewrites src, then appends a
- * ?v= query that holds a new GUID. The GUID is generated on every render, so each page load refers
- * to a different URL and the browser cannot reuse a cached stylesheet.
+ * v= query parameter (after "&" when the href already has a query, none for a data URL) that holds
+ * a new GUID. The GUID is generated on every render, so each page load refers to a different URL
+ * and the browser cannot reuse a cached stylesheet.
  */
 using Microsoft.AspNetCore.Razor.TagHelpers;
 using System;
@@ -25,13 +26,13 @@ namespace HtmlTagHelper
                 {
                     if (VerifyUrl(Href))
                     {
-                        output.Attributes.SetAttribute("href", Href.Replace("~", "").Replace("..", "") + "?v=" + System.Guid.NewGuid().ToString());
+                        output.Attributes.SetAttribute("href", Href.TrimStart('~').Replace("..", "") + (Href.StartsWith("data:", StringComparison.OrdinalIgnoreCase) ? string.Empty : (Href.Contains('?') ? "&v=" : "?v=") + System.Guid.NewGuid().ToString()));
                     }
                     else
                     {
                         // Example: "css/site.css" becomes "/css/site.css?v=" followed by a fresh
                         // GUID; "~/css/site.css" reaches the same path through the branch above.
-                        output.Attributes.SetAttribute("href", "/" + Href + "?v=" + System.Guid.NewGuid().ToString());
+                        output.Attributes.SetAttribute("href", "/" + Href + (Href.Contains('?') ? "&v=" : "?v=") + System.Guid.NewGuid().ToString());
                     }
 
                 }

@@ -21,7 +21,7 @@ namespace HtmlTagHelper
             {
                 output.TagName = "title";
                 var titleContent = await WidgetMemoryCache.GetTitle();
-                var htmlResult = new HtmlString(titleContent);
+                var htmlResult = new HtmlString(System.Net.WebUtility.HtmlEncode(titleContent));
                 output.Content.SetHtmlContent(htmlResult);
 
                 output.TagMode = TagMode.StartTagAndEndTag;

@@ -45,6 +45,16 @@ namespace HtmlTagHelper.Tests
             Assert.Equal(string.Empty, await Razor.Render(new VideoList(Files, Blog.Configuration) { Artist = "bob" }, "videolist", Template));
         }
 
+        [Fact]
+        public async Task FilterSkipsFilesWithoutMetadata()
+        {
+            var files = new[] { File("Audio", "hum", null, null), File("Video", "fog", null, null) }.Concat(Files.GetFiles().Result).ToArray();
+            files[0].Meta = files[1].Meta = null;
+
+            Assert.Equal("loons|rain", Titles(await Razor.Render(new AudioList(new AdminFiles(files), Blog.Configuration) { Artist = "ann" }, "audiolist", Template)));
+            Assert.Equal("ice", Titles(await Razor.Render(new VideoList(new AdminFiles(files), Blog.Configuration) { Album = "lake" }, "videolist", Template)));
+        }
+
         [Theory]
         [InlineData("ann", null, null, null, "loons|rain")]
         [InlineData(null, "lake", null, null, "loons|wind")]

@@ -56,6 +56,7 @@ namespace HtmlTagHelper.Tests
             Assert.Equal("https://cdn.test/ice.png", Meta(html, "og:image"));
             Assert.Equal("Frozen lake", Meta(html, "og:title"));
             Assert.Equal("Ice &amp; snow" + new string('x', 290), Meta(html, "og:description"));
+            Assert.Contains("<meta name=\"description\" content=\"Ice &amp; snow" + new string('x', 290) + "\">", html);
         }
 
         [Fact]

@@ -91,6 +91,24 @@ namespace HtmlTagHelper.Tests
         }
 
         [Fact]
+        public async Task ExcludeListIgnoresCaseAndSpacesAfterCommas()
+        {
+            var html = await Razor.Render(new FeaturePosts(await Cache(Blog.Posts())) { Exclude = "Winter, Recipes" }, "featureposts", IdTemplate);
+
+            Assert.Equal("Canoe trip|First ice", Titles(html));
+        }
+
+        [Fact]
+        public async Task ExcludeWithNothingCachedRendersNothing()
+        {
+            var cache = Razor.NewCache();
+
+            Assert.Equal(string.Empty, await Razor.Render(new FeaturePosts(cache) { Exclude = "recipes" }, "featureposts", IdTemplate));
+            Assert.Equal(string.Empty, await Razor.Render(new PostTypes(cache) { Type = "travel", Exclude = "recipes" }, "posttypes", IdTemplate));
+            Assert.Equal(string.Empty, await Razor.Render(new MultiplePages(cache) { Exclude = "about" }, "multiplepages", IdTemplate));
+        }
+
+        [Fact]
         public async Task TitleAndContentAreCutToTheirLengths()
         {
             var post = Blog.Post("Travel", new string('t', 130), "p9", "/a.png");

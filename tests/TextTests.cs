@@ -26,6 +26,20 @@ namespace HtmlTagHelper.Tests
         }
 
         [Fact]
+        public async Task SiteTitleWithMarkupIsShownAsText()
+        {
+            var cache = Razor.NewCache();
+            await cache.AddTitle("<b>Lake</b> Notes");
+            const string text = "&lt;b&gt;Lake&lt;/b&gt; Notes";
+
+            Assert.Equal($"<h1>{text}</h1>", await Razor.Render(new HeadingOneTagHelper(cache) { SiteName = "" }, "h1", "old"));
+            Assert.Equal($"<h2>{text}</h2>", await Razor.Render(new HeadingTwoTagHelper(cache) { SiteName = "" }, "h2", "old"));
+            Assert.Equal($"<span>{text}</span>", await Razor.Render(new Span(cache) { SiteName = "" }, "span", "old"));
+            Assert.Equal(text, await Razor.Render(new SiteName(cache), "sitename"));
+            Assert.Equal($"<title>{text}</title>", await Razor.Render(new title(cache), "title", "old"));
+        }
+
+        [Fact]
         public async Task ElementWithoutEitherAttributeKeepsItsOwnText()
         {
             var cache = Razor.NewCache();

@@ -15,11 +15,15 @@ namespace HtmlTagHelper.Tests
             Assert.Matches("href=\"/css/site.css" + Version, await Razor.Render(new link { Href = "css/site.css" }, "link"));
             Assert.Matches("src=\"/js/site.js" + Version, await Razor.Render(new script { Src = "~/js/site.js" }, "script"));
             Assert.Matches("href=\"/theme/" + Version, await Razor.Render(new Base { Href = "theme/" }, "base"));
+            Assert.Matches("href=\"/css/site.css\\?theme=dark&amp;v=[0-9a-f-]{36}\"", await Razor.Render(new link { Href = "css/site.css?theme=dark" }, "link"));
+            Assert.Contains("href=\"data:image/png;base64,AAAA\"", await Razor.Render(new link { Href = "data:image/png;base64,AAAA" }, "link"));
         }
 
         [Theory]
         [InlineData(null, "about", "/about")]
         [InlineData(null, "/label/news", "/label/news")]
+        [InlineData(null, "mailto:ann@lake.test", "mailto:ann@lake.test")]
+        [InlineData(null, "#comments", "#comments")]
         [InlineData("login", "#", "/account/login")]
         [InlineData("logout", "#", "/account/logout")]
         [InlineData("register", "#", "/account/register")]
