@@ -38,7 +38,7 @@ namespace HtmlTagHelper
         public int? TitleLength { get; set; }
 
         [HtmlAttributeName("ds-content-length")]
-        public int? ContentLenght { get; set; }
+        public int? ContentLength { get; set; }
 
         [HtmlAttributeName("ds-label-exclude")]
         public string? Exclude { get; set; }
@@ -65,7 +65,7 @@ namespace HtmlTagHelper
             {
                 try
                 {
-                    if (Index is null && TitleLength is null && ContentLenght is null &&
+                    if (Index is null && TitleLength is null && ContentLength is null &&
                     Exclude is null && Count is null && ParentName is null && SingleParent is null)
                     {
                     }
@@ -249,7 +249,7 @@ namespace HtmlTagHelper
 
             documentHtml.ReplaceContentByAttribute("ds-title", label.Title.StringLength(this.TitleLength is null ? 120 : this.TitleLength.Value));
             documentHtml.ReplaceContentByAttribute("ds-name", label.Name);
-            documentHtml.ReplaceContentByAttribute("ds-content", label.Content.StringLength(this.ContentLenght is null ? 200 : this.ContentLenght.Value));
+            documentHtml.ReplaceContentByAttribute("ds-content", label.Content.StringLength(this.ContentLength is null ? 200 : this.ContentLength.Value));
             documentHtml.SetUnknownAttribute("ds-image", "src", label.PostImage ?? ImageExtension.CreateImageText(label.Title.FirstOrDefault().ToString(), 1000, 1000, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1000).ToArray().ConvertToImageBase64());
             documentHtml.SetUnknownAttribute("ds-imagelink", "href", label.PostImage ?? ImageExtension.CreateImageText(label.Title.FirstOrDefault().ToString(), 1000, 1000, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1000).ToArray().ConvertToImageBase64());
             documentHtml.SetUnknownAttribute("ds-video", "src", label.PostVideo);

@@ -28,7 +28,7 @@ namespace HtmlTagHelper
         Task<string> GetPostId();
         Task AddPostBody(IEnumerable<ViewPost> PostBody);
         Task<IEnumerable<ViewPost>> GetPostBody();
-        Task AddPagination(IEnumerable<int> Paginaton);
+        Task AddPagination(IEnumerable<int> Pagination);
         Task<IEnumerable<int>> GetPagination();
         Task AddPageData(IEnumerable<ViewPage> PageData);
         Task<IEnumerable<ViewPage>> GetPageData();

@@ -32,7 +32,7 @@ namespace HtmlTagHelper
         public int? TitleLength { get; set; }
 
         [HtmlAttributeName("ds-content-length")]
-        public int? ContentLenght { get; set; }
+        public int? ContentLength { get; set; }
 
         [HtmlAttributeName("ds-name")]
         public string Name { get; set; }
@@ -89,7 +89,7 @@ namespace HtmlTagHelper
                                     Document = HtmlDocument.CreateFromHtmlContent(children);
                                     Document.ReplaceContentById("title", label.Title.StringLength(!TitleLength.HasValue ? 120 : TitleLength.Value));
                                     Document.ReplaceContentById("name", label.Name);
-                                    Document.ReplaceContentById("content", label.Content.StringLength(!ContentLenght.HasValue ? 200 : ContentLenght.Value));
+                                    Document.ReplaceContentById("content", label.Content.StringLength(!ContentLength.HasValue ? 200 : ContentLength.Value));
                                     Document.SetAttribute("image", "src", label.PostImage ?? ImageExtension.CreateImageText(label.Title.FirstOrDefault().ToString(), 1000, 1000, FontFamily.GenericMonospace, Color.Black, FontStyle.Regular, new PointF(0f, 0f), 1000f, null).ToArray().ConvertToImageBase64());
                                     Document.SetAttribute("imagelink","href", label.PostImage ?? ImageExtension.CreateImageText(label.Title.FirstOrDefault().ToString(), 1000, 1000, FontFamily.GenericMonospace, Color.Black, FontStyle.Regular, new PointF(0f, 0f), 1000f, null).ToArray().ConvertToImageBase64());
                                     Document.SetAttribute("video", "src", label.PostVideo);
@@ -121,7 +121,7 @@ namespace HtmlTagHelper
                                 var labelArray = NewLabels.ToArray();
                                 Document.ReplaceContentById("title", labelArray[Index.Value].Title.StringLength(!TitleLength.HasValue ? 120 : TitleLength.Value));
                                 Document.ReplaceContentById("name", labelArray[Index.Value].Name);
-                                Document.ReplaceContentById("content", labelArray[Index.Value].Content.StringLength(!ContentLenght.HasValue ? 200 : ContentLenght.Value));
+                                Document.ReplaceContentById("content", labelArray[Index.Value].Content.StringLength(!ContentLength.HasValue ? 200 : ContentLength.Value));
                                 Document.SetAttribute("image", "src", labelArray[Index.Value].PostImage ?? ImageExtension.CreateImageText(labelArray[Index.Value].Title.FirstOrDefault().ToString(), 1000, 1000, FontFamily.GenericMonospace, Color.Black, FontStyle.Regular, new PointF(0f, 0f), 1000f, null).ToArray().ConvertToImageBase64());
                                 Document.SetAttribute("video", "src", labelArray[Index.Value].PostVideo);
                                 Document.SetAttribute("audio", "src", labelArray[Index.Value].PostAudio);

@@ -37,7 +37,7 @@ namespace HtmlTagHelper
         public Int32? TitleLength { get; set; }
 
         [HtmlAttributeName("ds-content-length")]
-        public Int32? ContentLenght { get; set; }
+        public Int32? ContentLength { get; set; }
 
         [HtmlAttributeName("ds-label-exclude")]
         public String? Exclude { get; set; }
@@ -63,7 +63,7 @@ namespace HtmlTagHelper
             {
                 try
                 {
-                    if ((Index == null && TitleLength == null && ContentLenght == null && Exclude == null && Count == null && ParentName == null && SingleParent == null))
+                    if ((Index == null && TitleLength == null && ContentLength == null && Exclude == null && Count == null && ParentName == null && SingleParent == null))
                     {
                         return;
                     }
@@ -248,7 +248,7 @@ namespace HtmlTagHelper
             HtmlDocument htmlDocument = HtmlDocument.CreateFromHtmlContent(children, true);
             htmlDocument.ReplaceContentByAttribute("ds-title", label.Title.StringLength(TitleLength == null ? 120 : TitleLength.Value));
             htmlDocument.ReplaceContentByAttribute("ds-name", label.Name);
-            htmlDocument.ReplaceContentByAttribute("ds-content", label.Content.StringLength(ContentLenght == null ? 200 : ContentLenght.Value));
+            htmlDocument.ReplaceContentByAttribute("ds-content", label.Content.StringLength(ContentLength == null ? 200 : ContentLength.Value));
             htmlDocument.SetUnknownAttribute("ds-image", "src", label.PostImage ?? label.Title.FirstOrDefault().ToString().CreateImageText(1000, 1000, FontFamily.GenericMonospace, Color.Black, FontStyle.Regular, new PointF(0, 0), 1000)?.ToArray().ConvertToImageBase64());
             htmlDocument.SetUnknownAttribute("ds-imagelink", "href", label.PostImage ?? label.Title.FirstOrDefault().ToString().CreateImageText(1000, 1000, FontFamily.GenericMonospace, Color.Black, FontStyle.Regular, new PointF(0, 0), 1000)?.ToArray().ConvertToImageBase64());
             htmlDocument.SetUnknownAttribute("ds-video", "src", label.PostVideo);

@@ -72,9 +72,9 @@ namespace HtmlTagHelper
             return Task.CompletedTask;
         }
 
-        public Task AddPagination(IEnumerable<int> Paginaton)
+        public Task AddPagination(IEnumerable<int> Pagination)
         {
-            MemoryCacheData.Add("_PaginationKey", Paginaton).Wait();
+            MemoryCacheData.Add("_PaginationKey", Pagination).Wait();
             return Task.CompletedTask;
         }
 

@@ -118,7 +118,7 @@ namespace HtmlTagHelper.Tests
             Assert.StartsWith("<h3 id=\"title\">" + new string('t', 120) + "</h3><p id=\"content\">" + new string('c', 200) + "</p>",
                 await Razor.Render(new BlogBody(cache), "blogbody", "<h3 id=\"title\"></h3><p id=\"content\"></p>"));
             Assert.Contains("<h3 ds-title>ttttt</h3><p ds-content>ccccccc</p>",
-                await Razor.Render(new DivTagHelper(cache, Blog.Accounts()) { ParentName = "body", TitleLength = 5, ContentLenght = 7 }, "div", "<h3 ds-title></h3><p ds-content></p>"));
+                await Razor.Render(new DivTagHelper(cache, Blog.Accounts()) { ParentName = "body", TitleLength = 5, ContentLength = 7 }, "div", "<h3 ds-title></h3><p ds-content></p>"));
         }
 
         [Theory]
