@@ -52,40 +52,40 @@ namespace HtmlTagHelper
         {
             get
             {
-                IEnumerable<FileModel> PostLabels = new List<FileModel>();
+                IEnumerable<FileModel> fileModels = new List<FileModel>();
                 if (!string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Artist, Artist, StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Album, Album, StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
+                    fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Artist, Artist, StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Album, Album, StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
                 }
                 else if (!string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && !Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Artist, Artist, StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Album, Album, StringComparison.OrdinalIgnoreCase));
+                    fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Artist, Artist, StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Album, Album, StringComparison.OrdinalIgnoreCase));
                 }
                 else if (string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Album, Album, StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
+                    fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Album, Album, StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
                 }
                 else if (!string.IsNullOrWhiteSpace(Artist) && string.IsNullOrEmpty(Album) && Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Artist, Artist, StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
+                    fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Artist, Artist, StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
                 }
                 else if (string.IsNullOrWhiteSpace(Artist) && string.IsNullOrEmpty(Album) && Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
+                    fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase)).Take(Count.Value);
                 }
                 else if (!string.IsNullOrWhiteSpace(Artist) && string.IsNullOrEmpty(Album) && !Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Artist, Artist, StringComparison.OrdinalIgnoreCase));
+                    fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Artist, Artist, StringComparison.OrdinalIgnoreCase));
                 }
                 else if (string.IsNullOrWhiteSpace(Artist) && !string.IsNullOrEmpty(Album) && !Count.HasValue)
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Album, Album, StringComparison.OrdinalIgnoreCase));
+                    fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase) && string.Equals(x.Meta?.Album, Album, StringComparison.OrdinalIgnoreCase));
                 }
                 else
                 {
-                    PostLabels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase));
+                    fileModels = AdminTask.GetFiles().Result.Where(x => x.Type.Equals("Audio", StringComparison.OrdinalIgnoreCase));
                 }
-                return PostLabels;
+                return fileModels;
             }
         }
         public async override Task ProcessAsync(TagHelperContext context, TagHelperOutput output)
@@ -113,8 +113,8 @@ namespace HtmlTagHelper
                         }
                         else
                         {
-                            var file = AudioFiles.ToArray();
-                            result = DocumentTag(Document, file[Index.Value]);
+                            var files = AudioFiles.ToArray();
+                            result = DocumentTag(Document, files[Index.Value]);
                             htmlBuilder.AppendLine(result);
                         }
                     }

@@ -356,12 +356,12 @@ namespace HtmlTagHelper
         {
             var count = WidgetMemoryCache.GetCommentCount().Result;
             var documentHtml = HtmlDocument.CreateFromHtmlContent(children);
-            var rse = HtmlDocument.CreateFromHtmlContent(label.Post.Content, false).GetAllUrls()?.FirstOrDefault();
+            var image = HtmlDocument.CreateFromHtmlContent(label.Post.Content, false).GetAllUrls()?.FirstOrDefault();
             documentHtml.ReplaceContentByAttribute("ds-title", label.Post.Title);
             documentHtml.ReplaceContentByAttribute("ds-name", label.Name);
             documentHtml.ReplaceContentByAttribute("ds-content", label.Post.Content);
-            documentHtml.SetUnknownAttribute("ds-image", "src", rse ?? ImageExtension.CreateImageText(label.Post.Title.FirstOrDefault().ToString(), 1000, 1000, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1200).ToArray().ConvertToImageBase64());
-            documentHtml.SetUnknownAttribute("ds-imagelink", "href", rse ?? ImageExtension.CreateImageText(label.Post.Title.FirstOrDefault().ToString(), 1000, 1000, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1200).ToArray().ConvertToImageBase64());
+            documentHtml.SetUnknownAttribute("ds-image", "src", image ?? ImageExtension.CreateImageText(label.Post.Title.FirstOrDefault().ToString(), 1000, 1000, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1200).ToArray().ConvertToImageBase64());
+            documentHtml.SetUnknownAttribute("ds-imagelink", "href", image ?? ImageExtension.CreateImageText(label.Post.Title.FirstOrDefault().ToString(), 1000, 1000, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1200).ToArray().ConvertToImageBase64());
 
             documentHtml.SetUnknownAttribute("ds-link", "href", HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.Post.Title.StringLength(50))}/{label.Post.PostId}"));
             documentHtml.SetUnknownAttribute("ds-link1", "href", HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.Post.Title.StringLength(50))}/{label.Post.PostId}"));
@@ -396,10 +396,10 @@ namespace HtmlTagHelper
             DateTime currentdate = new DateTime();
             var time = string.Empty;
             var documentHtml = HtmlDocument.CreateFromHtmlContent(children);
-            var rse = HtmlDocument.CreateFromHtmlContent(page.Content, false).GetAllUrls()?.FirstOrDefault();
+            var image = HtmlDocument.CreateFromHtmlContent(page.Content, false).GetAllUrls()?.FirstOrDefault();
             documentHtml.ReplaceContentByAttribute("ds-name", page.Title);
-            documentHtml.SetUnknownAttribute("ds-image", "src", rse ?? ImageExtension.CreateImageText(page.Title?.FirstOrDefault().ToString(), 1200, 1200, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1200).ToArray().ConvertToImageBase64());
-            documentHtml.SetUnknownAttribute("ds-imagelink", "href", rse ?? ImageExtension.CreateImageText(page.Title?.FirstOrDefault().ToString(), 1200, 1200, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1200).ToArray().ConvertToImageBase64());
+            documentHtml.SetUnknownAttribute("ds-image", "src", image ?? ImageExtension.CreateImageText(page.Title?.FirstOrDefault().ToString(), 1200, 1200, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1200).ToArray().ConvertToImageBase64());
+            documentHtml.SetUnknownAttribute("ds-imagelink", "href", image ?? ImageExtension.CreateImageText(page.Title?.FirstOrDefault().ToString(), 1200, 1200, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Regular, new System.Drawing.PointF(0, 0), 1200).ToArray().ConvertToImageBase64());
             documentHtml.SetUnknownAttribute("ds-link", "href", HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
             documentHtml.SetUnknownAttribute("ds-link1", "href", HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
             documentHtml.SetUnknownAttribute("ds-link2", "href", HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));

@@ -65,8 +65,8 @@ namespace HtmlTagHelper
                                 }
                                 break;
                             default:
-                                ViewPage[] PostArray = NewPages.ToArray();
-                                result = DocumentTag(Document, PostArray[Index.Value]);
+                                ViewPage[] pageArray = NewPages.ToArray();
+                                result = DocumentTag(Document, pageArray[Index.Value]);
                                 htmlBuilder.AppendLine(result);
                                 break;
                         }

@@ -50,8 +50,8 @@ namespace HtmlTagHelper
 
                 var Document = HtmlDocument.CreateFromHtmlContent(children, true);
 
-                var htmlanchor = page is null ? null : HtmlDocument.CreateFromHtmlContent(page.Content, false);
-                var urlLinks = htmlanchor?.GetAllUrls();
+                var contentDocument = page is null ? null : HtmlDocument.CreateFromHtmlContent(page.Content, false);
+                var urlLinks = contentDocument?.GetAllUrls();
 
                 var ImageUrl = urlLinks?.FirstOrDefault();
 

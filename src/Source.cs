@@ -38,14 +38,14 @@ namespace HtmlTagHelper
 
         private bool VerifyUrl(string url)
         {
-            bool s = false;
+            bool isValid = false;
             if ((url.StartsWith("/") || url.StartsWith("~") || url.StartsWith(".") || url.Contains("https", StringComparison.OrdinalIgnoreCase)
                 || url.Contains("http", StringComparison.OrdinalIgnoreCase) || url.Contains("data:image/png;base64,", StringComparison.OrdinalIgnoreCase)
                 || url.Equals("#")) || url.Contains("www", StringComparison.OrdinalIgnoreCase))
             {
-                s = true;
+                isValid = true;
             }
-            return s;
+            return isValid;
         }
     }
 }

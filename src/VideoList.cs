@@ -108,8 +108,8 @@ namespace HtmlTagHelper
                         }
                         else if (Index.HasValue)
                         {
-                            var fileModel = VideoFiles.ToArray();
-                            result = DocumentTag(Document, fileModel[Index.Value]);
+                            var files = VideoFiles.ToArray();
+                            result = DocumentTag(Document, files[Index.Value]);
                             htmlBuilder.AppendLine(result);
                         }
                     }

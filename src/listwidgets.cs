@@ -69,7 +69,7 @@ namespace HtmlTagHelper
                         // Reads the value attribute of the position element. For position "left",
                         // Name "x" and WidgetName "y", the add link becomes
                         // /admin/addwidget/left/x/y.
-                        string Id = Document.GetAttributeValue("position", "value", null);
+                        string position = Document.GetAttributeValue("position", "value", null);
                         foreach (LordetixTechnologies.BloggerDotCore.Widget widget in Widgets)
                         {
                             if (!string.IsNullOrEmpty(widget.Title))
@@ -78,7 +78,7 @@ namespace HtmlTagHelper
                                 // A null Description throws here; the catch below then ends the
                                 // list and keeps the copies already appended.
                                 Document.ReplaceContentById("description", widget.Description.ToUpperInvariant());
-                                Document.SetAttribute("link", "href", HttpUtility.UrlPathEncode("/admin/addwidget/" + Id + "/" + widget.Name + "/" + widget.WidgetName));
+                                Document.SetAttribute("link", "href", HttpUtility.UrlPathEncode("/admin/addwidget/" + position + "/" + widget.Name + "/" + widget.WidgetName));
                                 // The same document is overwritten on each pass, so serializing
                                 // now captures this widget's values before the next one replaces
                                 // them.
