@@ -131,9 +131,6 @@ namespace HtmlTagHelper
         }
         private string DocumentTag(LordetixTechnologies.Extension.HtmlDocument Document, FileModel fileModel)
         {
-            DateTime previousTime;
-            DateTime presentTime;
-            string TimeString = string.Empty;
             Document.ReplaceContentById("title", fileModel.Name);
             Document.ReplaceContentById("name", fileModel.FileName);
             Document.SetAttribute("src", "src", Configuration["BlogAddress"].ToString() + fileModel.FileName);
@@ -148,10 +145,7 @@ namespace HtmlTagHelper
             Document.ReplaceContentById("date", fileModel.FormattedDate);
             Document.ReplaceContentById("size", fileModel.Size);
             Document.ReplaceContentById("firstletter", fileModel.FileFirstLetterName);
-            previousTime = fileModel.DateTime;
-            presentTime = DateTime.Now;
-            TimeString = HtmlStringExtension.GetCurrentTimeString(previousTime, presentTime);
-            Document.ReplaceContentById("time", TimeString);
+            Document.ReplaceContentById("time", HtmlStringExtension.GetCurrentTimeString(fileModel.DateTime, DateTime.Now));
             return Document.HtmlString;
         }
     }

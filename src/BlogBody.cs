@@ -107,9 +107,6 @@ namespace HtmlTagHelper
         }
         public static string DocumentTag(LordetixTechnologies.Extension.HtmlDocument Document, ViewPost label, int? titleLength, int? contentLength)
         {
-            DateTime previousTime;
-            DateTime presentTime;
-            var TimeString = string.Empty;
             Document.ReplaceContentById("title", label.Title.StringLength(!titleLength.HasValue ? 120 : titleLength.Value));
             Document.ReplaceContentById("name", label.Name);
             Document.ReplaceContentById("content", label.Content.StringLength(!contentLength.HasValue ? 200 : contentLength.Value));
@@ -133,18 +130,14 @@ namespace HtmlTagHelper
             Document.SetAttribute("sociallink2", "href", Document.GetAttributeValue("sociallink2", "href") +System.Web.HttpUtility.UrlPathEncode( $"/{System.Web.HttpUtility.UrlEncode(label.Name)}/{System.Web.HttpUtility.UrlEncode(label.TitleLink)}/{label.PostId}"));
             Document.SetAttribute("sociallink3", "href", Document.GetAttributeValue("sociallink3", "href") +System.Web.HttpUtility.UrlPathEncode( $"/{System.Web.HttpUtility.UrlEncode(label.Name)}/{System.Web.HttpUtility.UrlEncode(label.TitleLink)}/{label.PostId}"));
             Document.SetAttribute("sociallink4", "href", Document.GetAttributeValue("sociallink4", "href") +System.Web.HttpUtility.UrlPathEncode( $"/{System.Web.HttpUtility.UrlEncode(label.Name)}/{System.Web.HttpUtility.UrlEncode(label.TitleLink)}/{label.PostId}"));
-            previousTime = label.Date;
-            presentTime = DateTime.Now;
-            TimeString = HtmlStringExtension.GetCurrentTimeString(previousTime, presentTime);
-            Document.ReplaceContentById("time", TimeString);
+            Document.ReplaceContentById("time", HtmlStringExtension.GetCurrentTimeString(label.Date, DateTime.Now));
             return Document.HtmlString.Replace("\"#name\"", "\"" + label.Name+"\"").Replace("\"##name\"","\"#"+label.Name+"\"");
         }
 
         private IEnumerable<ViewPost> ExcludeLabelName(string LabelName)
         {
             string[] LabelNames = LabelName.ToLower().Split(",", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-            IEnumerable<ViewPost> Results = Labels?.Where(x => !LabelNames.Contains(x.Name.ToLower()));
-            return Results;
+            return Labels?.Where(x => !LabelNames.Contains(x.Name.ToLower()));
         }
     }
 

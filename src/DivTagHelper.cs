@@ -282,22 +282,12 @@ namespace HtmlTagHelper
             documentHtml.SetUnknownAttribute("ds-sociallink2", "href", documentHtml.GetUnknownAttributeValue("ds-sociallink2", "href") + HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.TitleLink)}/{label.PostId}"));
             documentHtml.SetUnknownAttribute("ds-sociallink3", "href", documentHtml.GetUnknownAttributeValue("ds-sociallink3", "href") + HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.TitleLink)}/{label.PostId}"));
             documentHtml.SetUnknownAttribute("ds-sociallink4", "href", documentHtml.GetUnknownAttributeValue("ds-sociallink4", "href") + HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.TitleLink)}/{label.PostId}"));
-            DateTime date = new DateTime();
-            DateTime currentdate = new DateTime();
-            date = label.Date;
-            currentdate = DateTime.Now;
-            var time = HtmlStringExtension.GetCurrentTimeString(date, currentdate);
-
-            documentHtml.ReplaceContentByAttribute("ds-time", time);
+            documentHtml.ReplaceContentByAttribute("ds-time", HtmlStringExtension.GetCurrentTimeString(label.Date, DateTime.Now));
             return documentHtml.HtmlString.Replace("\"#name\"", $"\"{label.Name}\"").Replace("\"##name\"", $"\"#{label.Name}\"");
         }
 
         private string DocumentPageTag(ViewPage page, string children)
         {
-            DateTime date = new DateTime();
-            DateTime currentdate = new DateTime();
-            var time = string.Empty;
-
             var documentHtml = HtmlDocument.CreateFromHtmlContent(children);
 
             documentHtml.ReplaceContentByAttribute("ds-name", page.PageName);
@@ -315,19 +305,12 @@ namespace HtmlTagHelper
             documentHtml.SetUnknownAttribute("ds-sociallink2", "href", documentHtml.GetUnknownAttributeValue("ds-sociallink2", "href") + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.PageName)}/{HttpUtility.UrlEncode(page.PageId)}"));
             documentHtml.SetUnknownAttribute("ds-sociallink3", "href", documentHtml.GetUnknownAttributeValue("ds-sociallink3", "href") + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.PageName)}/{HttpUtility.UrlEncode(page.PageId)}"));
             documentHtml.SetUnknownAttribute("ds-sociallink4", "href", documentHtml.GetUnknownAttributeValue("ds-sociallink4", "href") + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.PageName)}/{HttpUtility.UrlEncode(page.PageId)}"));
-            date = page.Date;
-            currentdate = DateTime.Now;
-            time = HtmlStringExtension.GetCurrentTimeString(date, currentdate);
-            documentHtml.ReplaceContentByAttribute("ds-time", time);
+            documentHtml.ReplaceContentByAttribute("ds-time", HtmlStringExtension.GetCurrentTimeString(page.Date, DateTime.Now));
             return documentHtml.HtmlString.Replace("\"#name\"", $"\"{page.PageName}\"").Replace("\"##name\"", $"\"#{page.PageName}\"");
         }
 
         private string DocumentCommentTag(ViewComment comment, string children)
         {
-            DateTime date = new DateTime();
-            DateTime currentdate = new DateTime();
-            var time = string.Empty;
-
             var documentHtml = HtmlDocument.CreateFromHtmlContent(children);
 
             documentHtml.ReplaceContentByAttribute("ds-name", comment.Name);
@@ -337,10 +320,7 @@ namespace HtmlTagHelper
             documentHtml.ReplaceContentByAttribute("ds-id", comment.CommentId);
             documentHtml.SetUnknownAttribute("ds-id", "value", comment.CommentId);
             documentHtml.SetUnknownAttribute("ds-image", "src", ImageExtension.CreateImageText(comment.NameFirstLetter, 100, 100, System.Drawing.FontFamily.GenericMonospace, System.Drawing.Color.Black, System.Drawing.FontStyle.Italic, new System.Drawing.PointF(0, 0), 100).ToArray().ConvertToImageBase64());
-            date = comment.Date;
-            currentdate = DateTime.Now;
-            time = HtmlStringExtension.GetCurrentTimeString(date, currentdate);
-            documentHtml.ReplaceContentByAttribute("ds-time", time);
+            documentHtml.ReplaceContentByAttribute("ds-time", HtmlStringExtension.GetCurrentTimeString(comment.Date, DateTime.Now));
             return documentHtml.HtmlString;
         }
 
@@ -380,21 +360,12 @@ namespace HtmlTagHelper
             documentHtml.SetUnknownAttribute("ds-sociallink2", "href", documentHtml.GetUnknownAttributeValue("ds-sociallink2", "href") + HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.Post.Title.StringLength(50))}/{label.Post.PostId}"));
             documentHtml.SetUnknownAttribute("ds-sociallink3", "href", documentHtml.GetUnknownAttributeValue("ds-sociallink3", "href") + HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.Post.Title.StringLength(50))}/{label.Post.PostId}"));
             documentHtml.SetUnknownAttribute("ds-sociallink4", "href", documentHtml.GetUnknownAttributeValue("ds-sociallink4", "href") + HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.Post.Title.StringLength(50))}/{label.Post.PostId}"));
-            DateTime date = new DateTime();
-            DateTime currentdate = new DateTime();
-            var time = string.Empty;
-            date = label.Post.PostedDate;
-            currentdate = DateTime.Now;
-            time = HtmlStringExtension.GetCurrentTimeString(date, currentdate);
-            documentHtml.ReplaceContentByAttribute("ds-time", time);
+            documentHtml.ReplaceContentByAttribute("ds-time", HtmlStringExtension.GetCurrentTimeString(label.Post.PostedDate, DateTime.Now));
             return documentHtml.HtmlString.Replace("\"#name\"", $"\"{label.Name}\"").Replace("\"##name\"", $"\"#{label.Name}\"");
         }
 
         private string SinglePage(string children, Page page)
         {
-            DateTime date = new DateTime();
-            DateTime currentdate = new DateTime();
-            var time = string.Empty;
             var documentHtml = HtmlDocument.CreateFromHtmlContent(children);
             var image = HtmlDocument.CreateFromHtmlContent(page.Content, false).GetAllUrls()?.FirstOrDefault();
             documentHtml.ReplaceContentByAttribute("ds-name", page.Title);
@@ -416,10 +387,7 @@ namespace HtmlTagHelper
             documentHtml.SetUnknownAttribute("ds-sociallink2", "href", documentHtml.GetUnknownAttributeValue("ds-sociallink2", "href") + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
             documentHtml.SetUnknownAttribute("ds-sociallink3", "href", documentHtml.GetUnknownAttributeValue("ds-sociallink3", "href") + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
             documentHtml.SetUnknownAttribute("ds-sociallink4", "href", documentHtml.GetUnknownAttributeValue("ds-sociallink4", "href") + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
-            date = page.PageDate;
-            currentdate = DateTime.Now;
-            time = HtmlStringExtension.GetCurrentTimeString(date, currentdate);
-            documentHtml.ReplaceContentByAttribute("ds-time", time);
+            documentHtml.ReplaceContentByAttribute("ds-time", HtmlStringExtension.GetCurrentTimeString(page.PageDate, DateTime.Now));
             return documentHtml.HtmlString.Replace("\"#name\"", $"\"{page.Title}\"").Replace("\"##name\"", $"\"#{page.Title}\"");
         }
 
@@ -483,8 +451,7 @@ namespace HtmlTagHelper
         private IEnumerable<ViewPost>? ExcludeLabelName(IEnumerable<ViewPost>? Labels, string LabelName)
         {
             string[] LabelNames = LabelName.ToLower().Split(",", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-            var viewPosts = Labels?.Where(x => !LabelNames.Contains(x.Name.ToLower()));
-            return viewPosts;
+            return Labels?.Where(x => !LabelNames.Contains(x.Name.ToLower()));
         }
     }
 }

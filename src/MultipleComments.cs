@@ -92,9 +92,6 @@ namespace HtmlTagHelper
 
         private string DocumentTag(HtmlDocument Document, LordetixTechnologies.BloggerDotCore.ViewComment comment)
         {
-            DateTime oldDate = default;
-            DateTime newDate = default;
-            string timeSpan = string.Empty;
             Document.ReplaceContentById("name", comment.Name);
             Document.ReplaceContentById("content", comment.Content);
             Document.ReplaceContentById("date", comment.FormattedDate);
@@ -102,10 +99,7 @@ namespace HtmlTagHelper
             Document.ReplaceContentById("id", comment.CommentId);
             Document.SetAttribute("id", "value", comment.CommentId);
             Document.SetAttribute("image", "src", ImageExtension.CreateImageText(comment.NameFirstLetter, 100, 100, FontFamily.GenericMonospace, Color.Black, FontStyle.Italic, new PointF(0f, 0f), 100f, null).ToArray().ConvertToImageBase64());
-            oldDate = comment.Date;
-            newDate = DateTime.Now;
-            timeSpan = HtmlStringExtension.GetCurrentTimeString(oldDate, newDate);
-            Document.ReplaceContentById("time", timeSpan);
+            Document.ReplaceContentById("time", HtmlStringExtension.GetCurrentTimeString(comment.Date, DateTime.Now));
             return Document.HtmlString;
         }
     }

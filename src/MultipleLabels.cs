@@ -73,14 +73,11 @@ namespace HtmlTagHelper
                 var children = childContent.GetContent();
                 HtmlDocument Document = HtmlDocument.CreateFromHtmlContent(children);
                 var NewLabels = string.IsNullOrEmpty(Exclude) ? Labels : ExcludeLabelName(Exclude);
-                string timeString = string.Empty;
                 string result = string.Empty;
                 try
                 {
                     if (NewLabels != null && NewLabels.Count() > 0)
                     {
-                        DateTime newDate;
-                        DateTime oldDate;
                         switch (Index)
                         {
                             case null:
@@ -109,10 +106,7 @@ namespace HtmlTagHelper
                                     Document.SetAttribute("sociallink2", "href", Document.GetAttributeValue("sociallink2", "href") + System.Web.HttpUtility.UrlPathEncode("/" + System.Web.HttpUtility.UrlEncode(label.Name) + "/" + System.Web.HttpUtility.UrlEncode(label.TitleLink) + "/" + label.PostId));
                                     Document.SetAttribute("sociallink3", "href", Document.GetAttributeValue("sociallink3", "href") + System.Web.HttpUtility.UrlPathEncode("/" + System.Web.HttpUtility.UrlEncode(label.Name) + "/" + System.Web.HttpUtility.UrlEncode(label.TitleLink) + "/" + label.PostId));
                                     Document.SetAttribute("sociallink4", "href", Document.GetAttributeValue("sociallink4", "href") + System.Web.HttpUtility.UrlPathEncode("/" + System.Web.HttpUtility.UrlEncode(label.Name) + "/" + System.Web.HttpUtility.UrlEncode(label.TitleLink) + "/" + label.PostId));
-                                    oldDate = label.Date;
-                                    newDate = DateTime.Now;
-                                    timeString = HtmlStringExtension.GetCurrentTimeString(oldDate, newDate);
-                                    Document.ReplaceContentById("time", timeString);
+                                    Document.ReplaceContentById("time", HtmlStringExtension.GetCurrentTimeString(label.Date, DateTime.Now));
                                     result = Document.HtmlString.Replace(@"""#name""", @""""+label.Name +@"""").Replace(@"""##name""",@"""#" + label.Name + @"""");
                                     htmlBuilder.AppendLine(result);
                                 }
@@ -141,10 +135,7 @@ namespace HtmlTagHelper
                                 Document.SetAttribute("sociallink2", "href", Document.GetAttributeValue("sociallink2", "href") + System.Web.HttpUtility.UrlPathEncode("/" + System.Web.HttpUtility.UrlEncode(labelArray[Index.Value].Name) + "/" + System.Web.HttpUtility.UrlEncode(labelArray[Index.Value].TitleLink) + "/" + labelArray[Index.Value].PostId));
                                 Document.SetAttribute("sociallink3", "href", Document.GetAttributeValue("sociallink3", "href") + System.Web.HttpUtility.UrlPathEncode("/" + System.Web.HttpUtility.UrlEncode(labelArray[Index.Value].Name) + "/" + System.Web.HttpUtility.UrlEncode(labelArray[Index.Value].TitleLink) + "/" + labelArray[Index.Value].PostId));
                                 Document.SetAttribute("sociallink4", "href", Document.GetAttributeValue("sociallink4", "href") + System.Web.HttpUtility.UrlPathEncode("/" + System.Web.HttpUtility.UrlEncode(labelArray[Index.Value].Name) + "/" + System.Web.HttpUtility.UrlEncode(labelArray[Index.Value].TitleLink) + "/" + labelArray[Index.Value].PostId));
-                                oldDate = labelArray[Index.Value].Date;
-                                newDate = DateTime.Now;
-                                timeString = HtmlStringExtension.GetCurrentTimeString(oldDate, newDate);
-                                Document.ReplaceContentById("time", timeString);
+                                Document.ReplaceContentById("time", HtmlStringExtension.GetCurrentTimeString(labelArray[Index.Value].Date, DateTime.Now));
                                 result = Document.HtmlString.Replace(@"""#name""", @"""" + labelArray[Index.Value].Name + @"""").Replace(@"""##name""", @"""#" + labelArray[Index.Value].Name + @"""");
                                 htmlBuilder.AppendLine(result);
                                 break;
@@ -166,9 +157,7 @@ namespace HtmlTagHelper
         private IEnumerable<LordetixTechnologies.BloggerDotCore.ViewPost> ExcludeLabelName(string LabelName)
         {
             string[] LabelNames = LabelName.ToLower().Split(",", System.StringSplitOptions.RemoveEmptyEntries | System.StringSplitOptions.TrimEntries);
-            var FinalLabel = Labels?.Where(x=>!LabelNames.Contains(x.Name.ToLower()));
-            return FinalLabel;
-
+            return Labels?.Where(x=>!LabelNames.Contains(x.Name.ToLower()));
         }
     }
 }

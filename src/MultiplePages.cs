@@ -91,9 +91,6 @@ namespace HtmlTagHelper
 
         private string DocumentTag(HtmlDocument Document, ViewPage page)
         {
-            DateTime IsDate = default;
-            DateTime NowDate = default;
-            var time = string.Empty;
             Document.ReplaceContentById("name", page.PageName);
             Document.SetAttribute("id", "id", page.PageName);
             Document.SetAttribute("link", "href", HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.PageName)}/{HttpUtility.UrlEncode(page.PageId)}"));
@@ -107,10 +104,7 @@ namespace HtmlTagHelper
             Document.SetAttribute("sociallink2", "href", Document.GetAttributeValue("sociallink2","href", null) + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.PageName)}/{HttpUtility.UrlEncode(page.PageId)}"));
             Document.SetAttribute("sociallink3", "href", Document.GetAttributeValue("sociallink3","href", null) + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.PageName)}/{HttpUtility.UrlEncode(page.PageId)}"));
             Document.SetAttribute("sociallink4", "href", Document.GetAttributeValue("sociallink4","href", null) + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.PageName)}/{HttpUtility.UrlEncode(page.PageId)}"));
-            IsDate = page.Date;
-            NowDate = DateTime.Now;
-            time = IsDate.GetCurrentTimeString(NowDate);
-            Document.ReplaceContentById("time", time);
+            Document.ReplaceContentById("time", page.Date.GetCurrentTimeString(DateTime.Now));
             var encodedPageName = HttpUtility.HtmlAttributeEncode(page.PageName);
             return Document.HtmlString.Replace($"\"#name\"", $"\"{encodedPageName}\"").Replace($"\"##name\"", $"\"#{encodedPageName}\"");
         }

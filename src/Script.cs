@@ -18,17 +18,13 @@ namespace HtmlTagHelper
             {
                 if (!string.IsNullOrEmpty(Src))
                 {
-                    bool urlcontains = VerifyUrl(Src);
-
-                    if (urlcontains is true)
+                    if (VerifyUrl(Src))
                     {
-                        string tempfile = Src.TrimStart('~').Replace("..", "") + (Src.Contains('?') ? "&v=" : "?v=") + Guid.NewGuid().ToString();
-                        output.Attributes.SetAttribute("src", tempfile);
+                        output.Attributes.SetAttribute("src", Src.TrimStart('~').Replace("..", "") + (Src.Contains('?') ? "&v=" : "?v=") + Guid.NewGuid().ToString());
                     }
                     else
                     {
-                        string tempfile = "/" + Src + (Src.Contains('?') ? "&v=" : "?v=") + Guid.NewGuid().ToString();
-                        output.Attributes.SetAttribute("src", tempfile);
+                        output.Attributes.SetAttribute("src", "/" + Src + (Src.Contains('?') ? "&v=" : "?v=") + Guid.NewGuid().ToString());
                     }
 
                 }

@@ -41,10 +41,6 @@ namespace HtmlTagHelper
 
                 string Content = string.Empty;
 
-                string timeString = string.Empty;
-
-                string result = string.Empty;
-
                 var childContent = await output.GetChildContentAsync(true);
                 string children = childContent.GetContent();
 
@@ -83,17 +79,9 @@ namespace HtmlTagHelper
                         Document.SetAttribute("sociallink3", "href", Document.GetAttributeValue("sociallink3", "href") + HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
                         Document.SetAttribute("sociallink4", "href", Document.GetAttributeValue("sociallink4", "href") + HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
 
-                        var oldDate = page.PageDate;
+                        Document.ReplaceContentById("time", HtmlStringExtension.GetCurrentTimeString(page.PageDate, DateTime.Now));
 
-                        var newDate = DateTime.Now;
-
-                        timeString = HtmlStringExtension.GetCurrentTimeString(oldDate, newDate);
-
-                        Document.ReplaceContentById("time", timeString);
-
-                        result = Document.HtmlString.Replace("\"#name\"", $"\"{page.Title}\"").Replace("\"##name\"", $"\"#{page.Title}\"");
-
-                        Content = result;
+                        Content = Document.HtmlString.Replace("\"#name\"", $"\"{page.Title}\"").Replace("\"##name\"", $"\"#{page.Title}\"");
                     }
                 }
                 catch

@@ -33,8 +33,6 @@ namespace HtmlTagHelper
                 output.TagName = string.Empty;
                 var label = Label;
                 string Content = string.Empty;
-                var timeString = string.Empty;
-                var result = string.Empty;
                 try
                 {
                     if (Label != null)
@@ -78,15 +76,9 @@ namespace HtmlTagHelper
                         Document.SetAttribute("sociallink4", "href", Document.GetAttributeValue("sociallink4", "href", null) + HttpUtility.UrlPathEncode("/" + HttpUtility.UrlEncode(label.Name) +
                         "/" + HttpUtility.UrlEncode(label.Post.Title.StringLength(50)) + "/" + label.Post.PostId));
 
-                        DateTime oldDate = label.Post.PostedDate;
-                        DateTime newDate = DateTime.Now;
+                        Document.ReplaceContentById("time", label.Post.PostedDate.GetCurrentTimeString(DateTime.Now));
 
-                        timeString = oldDate.GetCurrentTimeString(newDate);
-
-                        Document.ReplaceContentById("time", timeString);
-
-                        result = Document.HtmlString.Replace("\"#name\"", "\"" + label.Name + "\"").Replace("\"##name\"", "\"#" + label.Name + "\"");
-                        Content = result;
+                        Content = Document.HtmlString.Replace("\"#name\"", "\"" + label.Name + "\"").Replace("\"##name\"", "\"#" + label.Name + "\"");
                     }
                 }
                 catch

@@ -281,20 +281,11 @@ namespace HtmlTagHelper
             htmlDocument.SetUnknownAttribute("ds-sociallink2", "href", htmlDocument.GetUnknownAttributeValue("ds-sociallink2", "href") + HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.TitleLink)}/{label.PostId}"));
             htmlDocument.SetUnknownAttribute("ds-sociallink3", "href", htmlDocument.GetUnknownAttributeValue("ds-sociallink3", "href") + HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.TitleLink)}/{label.PostId}"));
             htmlDocument.SetUnknownAttribute("ds-sociallink4", "href", htmlDocument.GetUnknownAttributeValue("ds-sociallink4", "href") + HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.TitleLink)}/{label.PostId}"));
-            DateTime start = new DateTime();
-            DateTime end = new DateTime();
-            start = label.Date;
-            end = DateTime.Now;
-            var time = start.GetCurrentTimeString(end);
-            htmlDocument.ReplaceContentByAttribute("ds-time", time);
-            var result = htmlDocument.HtmlString.Replace(@"""#name""", @$"""{HttpUtility.HtmlEncode(label.Name)}""").Replace(@"""##name""", @$"""#{HttpUtility.HtmlEncode(label.Name)}""");
-            return result;
+            htmlDocument.ReplaceContentByAttribute("ds-time", label.Date.GetCurrentTimeString(DateTime.Now));
+            return htmlDocument.HtmlString.Replace(@"""#name""", @$"""{HttpUtility.HtmlEncode(label.Name)}""").Replace(@"""##name""", @$"""#{HttpUtility.HtmlEncode(label.Name)}""");
         }
         private String DocumentPageTag(ViewPage page, String children)
         {
-            DateTime start = new DateTime();
-            DateTime end = new DateTime();
-            String time = String.Empty;
             HtmlDocument htmlDocument = HtmlDocument.CreateFromHtmlContent(children, true);
             htmlDocument.ReplaceContentByAttribute("ds-name", page.PageName);
             htmlDocument.SetUnknownAttribute("ds-id", "id", page.PageName);
@@ -309,18 +300,11 @@ namespace HtmlTagHelper
             htmlDocument.SetUnknownAttribute("ds-sociallink2", "href", htmlDocument.GetUnknownAttributeValue("ds-sociallink2", "href") + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.PageName)}/{HttpUtility.UrlEncode(page.PageId)}"));
             htmlDocument.SetUnknownAttribute("ds-sociallink3", "href", htmlDocument.GetUnknownAttributeValue("ds-sociallink3", "href") + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.PageName)}/{HttpUtility.UrlEncode(page.PageId)}"));
             htmlDocument.SetUnknownAttribute("ds-sociallink4", "href", htmlDocument.GetUnknownAttributeValue("ds-sociallink4", "href") + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.PageName)}/{HttpUtility.UrlEncode(page.PageId)}"));
-            start = page.Date;
-            end = DateTime.Now;
-            time = start.GetCurrentTimeString(end);
-            htmlDocument.ReplaceContentByAttribute("ds-time", time);
-            var result = htmlDocument.HtmlString.Replace(@"""#name""", @$"""{HttpUtility.HtmlEncode(page.PageName)}""").Replace(@"""##name""", @$"""#{HttpUtility.HtmlEncode(page.PageName)}""");
-            return result;
+            htmlDocument.ReplaceContentByAttribute("ds-time", page.Date.GetCurrentTimeString(DateTime.Now));
+            return htmlDocument.HtmlString.Replace(@"""#name""", @$"""{HttpUtility.HtmlEncode(page.PageName)}""").Replace(@"""##name""", @$"""#{HttpUtility.HtmlEncode(page.PageName)}""");
         }
         private String DocumentCommentTag(ViewComment comment, String children)
         {
-            DateTime start = new DateTime();
-            DateTime end = new DateTime();
-            String time = String.Empty;
             HtmlDocument htmlDocument = HtmlDocument.CreateFromHtmlContent(children, true);
             htmlDocument.ReplaceContentByAttribute("ds-name", comment.Name);
             htmlDocument.ReplaceContentByAttribute("ds-content", comment.Content);
@@ -329,20 +313,15 @@ namespace HtmlTagHelper
             htmlDocument.ReplaceContentByAttribute("ds-id", comment.CommentId);
             htmlDocument.SetUnknownAttribute("ds-id", "value", comment.CommentId);
             htmlDocument.SetUnknownAttribute("ds-image", "src", comment.NameFirstLetter.CreateImageText(100, 100, FontFamily.GenericMonospace, Color.Black, FontStyle.Italic, new PointF(0, 0), 100)?.ToArray().ConvertToImageBase64());
-            start = comment.Date;
-            end = DateTime.Now;
-            time = start.GetCurrentTimeString(end);
-            htmlDocument.ReplaceContentByAttribute("ds-time", time);
-            var result = htmlDocument.HtmlString;
-            return result;
+            htmlDocument.ReplaceContentByAttribute("ds-time", comment.Date.GetCurrentTimeString(DateTime.Now));
+            return htmlDocument.HtmlString;
         }
         private String DocumentPaginationTag(String children, Int32 pageIndex, String labelName)
         {
             HtmlDocument htmlDocument = HtmlDocument.CreateFromHtmlContent(children, true);
             htmlDocument.ReplaceContentByAttribute("ds-pageindex", pageIndex.ToString());
             htmlDocument.SetUnknownAttribute("ds-link", "href", HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(labelName)}/page/{HttpUtility.UrlEncode(pageIndex.ToString())}"));
-            var result = htmlDocument.HtmlString;
-            return result;
+            return htmlDocument.HtmlString;
         }
 
         private String SinglePost(String children, Label label)
@@ -371,21 +350,11 @@ namespace HtmlTagHelper
             htmlDocument.SetUnknownAttribute("ds-sociallink2", "href", htmlDocument.GetUnknownAttributeValue("ds-sociallink2", "href") + HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.Post.Title.StringLength(50))}/{label.Post.PostId}"));
             htmlDocument.SetUnknownAttribute("ds-sociallink3", "href", htmlDocument.GetUnknownAttributeValue("ds-sociallink3", "href") + HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.Post.Title.StringLength(50))}/{label.Post.PostId}"));
             htmlDocument.SetUnknownAttribute("ds-sociallink4", "href", htmlDocument.GetUnknownAttributeValue("ds-sociallink4", "href") + HttpUtility.UrlPathEncode($"/{HttpUtility.UrlEncode(label.Name)}/{HttpUtility.UrlEncode(label.Post.Title.StringLength(50))}/{label.Post.PostId}"));
-            DateTime start = new DateTime();
-            DateTime end = new DateTime();
-            String time = String.Empty;
-            start = label.Post.PostedDate;
-            end = DateTime.Now;
-            time = start.GetCurrentTimeString(end);
-            htmlDocument.ReplaceContentByAttribute("ds-time", time);
-            var result = htmlDocument.HtmlString.Replace(@"""#name""", @$"""{HttpUtility.HtmlEncode(label.Name)}""").Replace(@"""##name""", @$"""#{HttpUtility.HtmlEncode(label.Name)}""");
-            return result;
+            htmlDocument.ReplaceContentByAttribute("ds-time", label.Post.PostedDate.GetCurrentTimeString(DateTime.Now));
+            return htmlDocument.HtmlString.Replace(@"""#name""", @$"""{HttpUtility.HtmlEncode(label.Name)}""").Replace(@"""##name""", @$"""#{HttpUtility.HtmlEncode(label.Name)}""");
         }
         private String SinglePage(String children, Page page)
         {
-            DateTime start = new DateTime();
-            DateTime end = new DateTime();
-            String time = String.Empty;
             HtmlDocument htmlDocument = HtmlDocument.CreateFromHtmlContent(children, true);
             String? image = HtmlDocument.CreateFromHtmlContent(page.Content, false).GetAllUrls(urlType: HtmlUrlType.Image)?.FirstOrDefault();
             htmlDocument.ReplaceContentByAttribute("ds-name", page.Title);
@@ -406,12 +375,8 @@ namespace HtmlTagHelper
             htmlDocument.SetUnknownAttribute("ds-sociallink2", "href", htmlDocument.GetUnknownAttributeValue("ds-sociallink2", "href") + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
             htmlDocument.SetUnknownAttribute("ds-sociallink3", "href", htmlDocument.GetUnknownAttributeValue("ds-sociallink3", "href") + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
             htmlDocument.SetUnknownAttribute("ds-sociallink4", "href", htmlDocument.GetUnknownAttributeValue("ds-sociallink4", "href") + HttpUtility.UrlPathEncode($"/page/{HttpUtility.UrlEncode(page.Title)}/{HttpUtility.UrlEncode(page.PageId)}"));
-            start = page.PageDate;
-            end = DateTime.Now;
-            time = start.GetCurrentTimeString(end);
-            htmlDocument.ReplaceContentByAttribute("ds-time", time);
-            var result = htmlDocument.HtmlString.Replace(@"""#name""", @$"""{HttpUtility.HtmlEncode(page.Title)}""").Replace(@"""##name""", @$"""#{HttpUtility.HtmlEncode(page.Title)}""");
-            return result;
+            htmlDocument.ReplaceContentByAttribute("ds-time", page.PageDate.GetCurrentTimeString(DateTime.Now));
+            return htmlDocument.HtmlString.Replace(@"""#name""", @$"""{HttpUtility.HtmlEncode(page.Title)}""").Replace(@"""##name""", @$"""#{HttpUtility.HtmlEncode(page.Title)}""");
         }
         private String ProfileDocumentTag(String children, UserIdentity userIdentity)
         {
@@ -426,8 +391,7 @@ namespace HtmlTagHelper
             htmlDocument.ReplaceContentByAttribute("ds-firstletter", userIdentity.FirstLetter);
             htmlDocument.ReplaceContentByAttribute("ds-names", userIdentity.Names);
             htmlDocument.ReplaceContentByAttribute("ds-role", userIdentity.Role);
-            var result = htmlDocument.HtmlString;
-            return result;
+            return htmlDocument.HtmlString;
         }
 
         private Task SingleParentTag(TagHelperOutput output, String children)
@@ -470,8 +434,7 @@ namespace HtmlTagHelper
         private IEnumerable<ViewPost>? ExcludeLabelName(IEnumerable<ViewPost>? Labels, String LabelName)
         {
             string[] LabelNames = LabelName.ToLower().Split(",", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-            var result = Labels != null ? Labels.Where(x => !LabelNames.Contains(x.Name.ToLower())) : null;
-            return result;
+            return Labels != null ? Labels.Where(x => !LabelNames.Contains(x.Name.ToLower())) : null;
         }
     }
 }

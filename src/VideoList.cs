@@ -126,9 +126,6 @@ namespace HtmlTagHelper
         private string DocumentTag(LordetixTechnologies.Extension.HtmlDocument Document, LordetixTechnologies.BloggerDotCore.FileModel fileModel)
         {
 
-            System.DateTime modifiedDate = new System.DateTime();
-            System.DateTime currentDate = new System.DateTime();
-            string timeString = string.Empty;
             Document.ReplaceContentById("title", fileModel.Name);
             Document.ReplaceContentById("name", fileModel.FileName);
             Document.SetAttribute("src", "src", Configuration["BlogAddress"].ToString() + fileModel.FileName);
@@ -144,10 +141,7 @@ namespace HtmlTagHelper
             Document.ReplaceContentById("date", fileModel.FormattedDate);
             Document.ReplaceContentById("size", fileModel.Size);
             Document.ReplaceContentById("firstletter", fileModel.FileFirstLetterName);
-            modifiedDate = fileModel.DateTime;
-            currentDate = System.DateTime.Now;
-            timeString = LordetixTechnologies.Extension.HtmlStringExtension.GetCurrentTimeString(modifiedDate, currentDate);
-            Document.ReplaceContentById("time", timeString);
+            Document.ReplaceContentById("time", LordetixTechnologies.Extension.HtmlStringExtension.GetCurrentTimeString(fileModel.DateTime, System.DateTime.Now));
             return Document.HtmlString;
         }
     }

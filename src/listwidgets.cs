@@ -46,8 +46,7 @@ namespace HtmlTagHelper
         {
             get
             {
-                IEnumerable<LordetixTechnologies.BloggerDotCore.Widget> widgets = WidgetMemoryCache.GetWidget().Result;
-                return widgets;
+                return WidgetMemoryCache.GetWidget().Result;
             }
         }
 
