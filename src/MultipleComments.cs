@@ -43,9 +43,9 @@ namespace HtmlTagHelper
                 if (WidgetMemoryCache.GetCommentData().Result == null)
                     return null;
                 else if (!Count.HasValue)
-                    return WidgetMemoryCache.GetCommentData().Result.AsEnumerable();
+                    return WidgetMemoryCache.GetCommentData().Result;
                 else
-                    return WidgetMemoryCache.GetCommentData().Result.TakeLast<LordetixTechnologies.BloggerDotCore.ViewComment>(Count.Value);
+                    return WidgetMemoryCache.GetCommentData().Result.TakeLast(Count.Value);
             }
         }
 

@@ -59,7 +59,7 @@ namespace HtmlTagHelper
                 else if(!Count.HasValue)
                     return WidgetMemoryCache.GetPostData().Result?.GroupBy(x=>x.Name).Select(x => x.FirstOrDefault());
                 else
-                    return WidgetMemoryCache.GetPostData().Result?.GroupBy(x => x.Name).Select(x => x.FirstOrDefault()).Take<LordetixTechnologies.BloggerDotCore.ViewPost>(Count.Value);
+                    return WidgetMemoryCache.GetPostData().Result?.GroupBy(x => x.Name).Select(x => x.FirstOrDefault()).Take(Count.Value);
             }
         }
 

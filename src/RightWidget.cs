@@ -65,8 +65,8 @@ namespace HtmlTagHelper
                                 Document.ReplaceContentById("name", widget.Title);
                                 Document.ReplaceContentById("description", widget.Description);
 
-                                Document.SetAttribute("addlink", "href", HttpUtility.UrlPathEncode($"{"/admin/widgets/right"}"));
-                                Document.SetAttribute("removelink", "href", HttpUtility.UrlPathEncode($"{"/admin/removewidget/right/" + index.ToString()}"));
+                                Document.SetAttribute("addlink", "href", HttpUtility.UrlPathEncode("/admin/widgets/right"));
+                                Document.SetAttribute("removelink", "href", HttpUtility.UrlPathEncode("/admin/removewidget/right/" + index.ToString()));
                                 htmlBuilder.AppendLine(Document.HtmlString);
 
                                 index++;

@@ -57,11 +57,11 @@ namespace HtmlTagHelper
                     {
                         Document.ReplaceContentById("name", page.Title);
                         Document.SetAttribute("image", "src", ImageUrl ?? ImageExtension.ConvertToImageBase64(ImageExtension.CreateImageText(page.Title?.FirstOrDefault().ToString(), 1200, 1200, FontFamily.GenericMonospace, Color.Black, FontStyle.Regular, new PointF(0, 0), 1200).ToArray()));
-                        Document.SetAttribute("link", "href", HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
-                        Document.SetAttribute("link1", "href", HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
-                        Document.SetAttribute("link2", "href", HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
-                        Document.SetAttribute("link3", "href", HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
-                        Document.SetAttribute("link4", "href", HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
+                        Document.SetAttribute("link", "href", HttpUtility.UrlPathEncode("/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)));
+                        Document.SetAttribute("link1", "href", HttpUtility.UrlPathEncode("/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)));
+                        Document.SetAttribute("link2", "href", HttpUtility.UrlPathEncode("/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)));
+                        Document.SetAttribute("link3", "href", HttpUtility.UrlPathEncode("/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)));
+                        Document.SetAttribute("link4", "href", HttpUtility.UrlPathEncode("/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)));
 
                         Document.ReplaceContentById("id", page.PageId);
                         Document.SetAttribute("id", "value", page.PageId);
@@ -73,11 +73,11 @@ namespace HtmlTagHelper
                         Document.ReplaceContentById("firstletter", page.Title?.FirstOrDefault().ToString());
 
                         // social link
-                        Document.SetAttribute("sociallink", "href", Document.GetAttributeValue("sociallink", "href") + HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
-                        Document.SetAttribute("sociallink1", "href", Document.GetAttributeValue("sociallink1", "href") + HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
-                        Document.SetAttribute("sociallink2", "href", Document.GetAttributeValue("sociallink2", "href") + HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
-                        Document.SetAttribute("sociallink3", "href", Document.GetAttributeValue("sociallink3", "href") + HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
-                        Document.SetAttribute("sociallink4", "href", Document.GetAttributeValue("sociallink4", "href") + HttpUtility.UrlPathEncode($"{"/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)}"));
+                        Document.SetAttribute("sociallink", "href", Document.GetAttributeValue("sociallink", "href") + HttpUtility.UrlPathEncode("/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)));
+                        Document.SetAttribute("sociallink1", "href", Document.GetAttributeValue("sociallink1", "href") + HttpUtility.UrlPathEncode("/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)));
+                        Document.SetAttribute("sociallink2", "href", Document.GetAttributeValue("sociallink2", "href") + HttpUtility.UrlPathEncode("/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)));
+                        Document.SetAttribute("sociallink3", "href", Document.GetAttributeValue("sociallink3", "href") + HttpUtility.UrlPathEncode("/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)));
+                        Document.SetAttribute("sociallink4", "href", Document.GetAttributeValue("sociallink4", "href") + HttpUtility.UrlPathEncode("/page/" + HttpUtility.UrlEncode(page.Title) + "/" + HttpUtility.UrlEncode(page.PageId)));
 
                         Document.ReplaceContentById("time", HtmlStringExtension.GetCurrentTimeString(page.PageDate, DateTime.Now));
 
