@@ -211,16 +211,16 @@ namespace HtmlTagHelper
                     }
                 case "pagination":
                     {
-                        var ViewPages = WidgetMemoryCache.GetPagination().Result;
+                        var pageIndexes = WidgetMemoryCache.GetPagination().Result;
                         var LabelName = WidgetMemoryCache.GetLabelName().Result;
 
-                        if (ViewPages is not null && ViewPages.Any())
+                        if (pageIndexes is not null && pageIndexes.Any())
                         {
-                            if (ViewPages.Count() > 1)
+                            if (pageIndexes.Count() > 1)
                             {
-                                foreach (var Page in ViewPages)
+                                foreach (var pageIndex in pageIndexes)
                                 {
-                                    splitHtml = this.DocumentPaginationTag(children, Page, LabelName);
+                                    splitHtml = this.DocumentPaginationTag(children, pageIndex, LabelName);
                                     tagbuilder.AppendLine(splitHtml);
                                 }
                             }

@@ -203,11 +203,11 @@ namespace HtmlTagHelper
                     break;
 
                 case "subscribe":
-                    var NewLetterUrl = "/home/subscribe";
-                    output.Attributes.SetAttribute("action", NewLetterUrl);
+                    var NewsLetterUrl = "/home/subscribe";
+                    output.Attributes.SetAttribute("action", NewsLetterUrl);
                     output.Attributes.SetAttribute("method", "post");
-                    var NewLetterOperation = "sendSubscriber(this); return false;";
-                    output.Attributes.SetAttribute("onsubmit", NewLetterOperation);
+                    var NewsLetterOperation = "sendSubscriber(this); return false;";
+                    output.Attributes.SetAttribute("onsubmit", NewsLetterOperation);
                     HtmlDocument NewsLetterDocument = HtmlDocument.CreateFromHtmlContent(childContent.GetContent());
                     Content = NewsLetter(NewsLetterDocument);
                     break;
@@ -224,20 +224,20 @@ namespace HtmlTagHelper
                     break;
 
                 case "addrow":
-                    var CreateTableOperation = "addRow(this); return false;";
+                    var AddRowOperation = "addRow(this); return false;";
                     tableNameHtml = "<input type=\"hidden\" id=\"ds_TableName\" value=\"" + Table + "\"/>";
                     output.Attributes.SetAttribute("action", "#");
                     output.Attributes.SetAttribute("method", "get");
-                    output.Attributes.SetAttribute("onsubmit", CreateTableOperation);
+                    output.Attributes.SetAttribute("onsubmit", AddRowOperation);
                     Content = childContent.GetContent();
                     break;
 
                 case "modifycolumn":
-                    var InsertColumnOperation = "modifyColumn(this); return false;";
+                    var ModifyColumnOperation = "modifyColumn(this); return false;";
                     tableNameHtml = "<input type=\"hidden\" id=\"ds_TableName\"  value=\"" + Table + "\"/>";
                     output.Attributes.SetAttribute("action", "#");
                     output.Attributes.SetAttribute("method", "get");
-                    output.Attributes.SetAttribute("onsubmit", InsertColumnOperation);
+                    output.Attributes.SetAttribute("onsubmit", ModifyColumnOperation);
                     Content = childContent.GetContent();
                     break;
 

@@ -146,8 +146,8 @@ namespace HtmlTagHelper
 
         public Task<string> GetKeyword()
         {
-            var key = MemoryCacheData.Get<string>("_KeywordKey");
-            return Task.FromResult(key.Result);
+            var keywords = MemoryCacheData.Get<string>("_KeywordKey");
+            return Task.FromResult(keywords.Result);
         }
 
         public Task<Label> GetLabel()
